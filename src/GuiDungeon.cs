@@ -36,7 +36,7 @@ public class GuiDungeon : SingletonUi<GuiDungeon>
 		// are set before ChangeStage, and ClearAll only runs when the current stage is a
 		// StageGame.
 		Singleton<UserDataMgr>.Instance.m_db.dungeon = 1;
-		SingletonMono<StageMgr>.Instance.StageMode = EStageMode.Dungeon;
+		SingletonMono<StageMgr>.Instance.StageMode = EStageMode.Normal;
 		var currentStage = (SingletonMono<StageMgr>.Instance.CurrentStage as StageGame);
 		if (currentStage != null) currentStage.ClearAll();
 		Singleton<UserDataMgr>.Instance.m_initData = false;
@@ -46,7 +46,7 @@ public class GuiDungeon : SingletonUi<GuiDungeon>
 	public void OnButton_Hard()
 	{
 		Singleton<UserDataMgr>.Instance.m_db.dungeon = 2;
-		SingletonMono<StageMgr>.Instance.StageMode = EStageMode.Dungeon;
+		SingletonMono<StageMgr>.Instance.StageMode = EStageMode.Normal;
 		var currentStage = (SingletonMono<StageMgr>.Instance.CurrentStage as StageGame);
 		if (currentStage != null) currentStage.ClearAll();
 		Singleton<UserDataMgr>.Instance.m_initData = false;

@@ -161,7 +161,7 @@ public class GuiMenu : SingletonUi<GuiMenu>
 		EStageMode mode = SingletonMono<StageMgr>.Instance.StageMode;
 		switch (mode)
 		{
-			case EStageMode.Dungeon:
+			case EStageMode.Normal:
 				m_btnAutoAttack.SetActive(true);
 				m_btnAutoSkill.SetActive(true);
 				m_uiBossTime.SetActive(false);

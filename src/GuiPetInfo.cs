@@ -7,7 +7,6 @@
  * OK/Cancel message box, and its confirmation reaches funcSell or funcSellGrade.
  */
 using UnityEngine;
-using System.Numerics;
 
 public class GuiPetInfo : SingletonUi<GuiPetInfo>
 {

@@ -8,7 +8,6 @@
  */
 using UnityEngine;
 using System.Collections.Generic;
-using System.Numerics;
 
 public class GuiPetInfoEnchant : SingletonUi<GuiPetInfoEnchant>
 {

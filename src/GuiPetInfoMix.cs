@@ -7,7 +7,6 @@
  */
 using UnityEngine;
 using System.Collections.Generic;
-using System.Numerics;
 
 public class GuiPetInfoMix : SingletonUi<GuiPetInfoMix>
 {

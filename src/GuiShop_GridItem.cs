@@ -397,7 +397,7 @@ public class GuiShop_GridItem : MonoBehaviour
         // integer.
         if (m_shopData.Type == TableShop.ERewardType.Gold)
         {
-            Singleton<UserDataMgr>.Instance.Gold += new BigInteger(m_shopData.Size);
+            Singleton<UserDataMgr>.Instance.Gold += BigInteger.Parse(m_shopData.Size);
         }
         else if (m_shopData.Type == TableShop.ERewardType.Luby)
         {
@@ -434,7 +434,7 @@ public class GuiShop_GridItem : MonoBehaviour
                 BtnBuyEnable(false);
             }
 
-            Singleton<UserDataMgr>.Instance.Gold += new BigInteger(m_shopData.Size);
+            Singleton<UserDataMgr>.Instance.Gold += BigInteger.Parse(m_shopData.Size);
         }
         else if (m_shopData.Type == TableShop.ERewardType.Luby)
         {

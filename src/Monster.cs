@@ -7,7 +7,6 @@
  * OnTriggerEnter turns the attacker's FSM row into damage, critical hits and knockback. Death
  * counts kills for missions, and End drops loot and destroys the unit.
  */
-using ClientCommon;
 
 using System.Collections;
 using System.Collections.Generic;
@@ -15,7 +14,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using JsonFx.Json;
 
-using Screw;
 
 public class Monster : Unit {
 

@@ -218,7 +218,7 @@ public class SamsungMgr : SingletonMono<SamsungMgr>, IStoreListener
     {
 		if (Application.platform == RuntimePlatform.Android && AppDef.VERITY_PURCHASE)
 		{
-			if (AppDef.STORE_TYPE == AppDef.EStore.Google)
+			if (AppDef.STORE_TYPE == AppDef.EStore.GOOGLE)
 			{
 				// GooglePlay
 				JSONNode rec = JSON.Parse(args.purchasedProduct.receipt);

@@ -11,8 +11,6 @@ using JsonFx.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Numerics;
-using SyraVo;
 using UnityEngine;
 
 // 게임 화면

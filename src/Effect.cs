@@ -1,0 +1,70 @@
+/*
+ * A visual effect instance: the "Effect/Targeting" marker and the effect prefabs EffectMgr plays.
+ * Played at a point, it keeps its offset from the transform it was played on while that transform
+ * lives, and hides itself (back to EffectMgr's pool) once its life time has passed on the "Game"
+ * clock. A life time of 0, as on the targeting marker, keeps it until its owner hides it.
+ */
+using UnityEngine;
+
+public class Effect : MonoBehaviour
+{
+	private string m_prefab;
+	private Transform m_parent;
+	private Vector3 m_offset = Vector3.zero;
+	private float m_lifeTime;
+	private float m_currentTime;
+
+	#region public
+
+	public string Prefab { get { return m_prefab; } set { m_prefab = value; } }
+
+	public void Play(Vector3 pos, Transform parent, float lifeTime)
+	{
+		m_parent = parent;
+		m_lifeTime = lifeTime;
+		m_currentTime = 0f;
+
+		transform.position = pos;
+		transform.rotation = (parent != null) ? parent.rotation : Quaternion.identity;
+		if (parent != null)
+		{
+			m_offset = pos - parent.position;
+		}
+		gameObject.SetActive(true);
+	}
+
+	public void Stop()
+	{
+		m_parent = null;
+		gameObject.SetActive(false);
+	}
+
+	public void TimeScale(float timeScale)
+	{
+		foreach (Animator animator in GetComponentsInChildren<Animator>(true))
+		{
+			animator.speed = timeScale;
+		}
+	}
+
+	#endregion public
+
+	private void Update()
+	{
+		if (m_parent != null)
+		{
+			transform.position = m_parent.position + m_offset;
+		}
+
+		if (m_lifeTime <= 0f)
+		{
+			return;
+		}
+
+		m_currentTime += Singleton<TimeMgr>.Instance.GetDeltaTime("Game");
+		if (m_currentTime > m_lifeTime)
+		{
+			Stop();
+		}
+	}
+}

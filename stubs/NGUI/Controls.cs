@@ -1,0 +1,62 @@
+// Stand-in for the NGUI control library: button colour states, buttons, toggles and text input.
+// Handlers (OnButton_*, OnToggle_*) are called by whoever presses the control, not from here.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIButtonColor : MonoBehaviour
+{
+    public enum State { Normal, Hover, Pressed, Disabled }
+
+    private State m_state = State.Normal;
+
+    public State state
+    {
+        get { return m_state; }
+    }
+
+    // Shows the given state; there is no colour fade to run, so instant and faded look the same.
+    public void SetState(State state, bool instant)
+    {
+        m_state = state;
+    }
+}
+
+public class UIButton : UIButtonColor
+{
+    public bool isEnabled
+    {
+        get { return enabled && state != State.Disabled; }
+        set { SetState(value ? State.Normal : State.Disabled, false); }
+    }
+}
+
+public class UIToggle : MonoBehaviour
+{
+    // Toggles sharing a non-zero group are exclusive: turning one on turns the others off.
+    public int group = 0;
+    public bool startsActive = false;
+
+    private bool? m_value;
+
+    public bool value
+    {
+        get { return m_value ?? startsActive; }
+        set
+        {
+            m_value = value;
+            if (value && group != 0)
+            {
+                foreach (UIToggle other in Object.FindObjectsOfType<UIToggle>(true))
+                {
+                    if (other != this && other.group == group)
+                        other.m_value = false;
+                }
+            }
+        }
+    }
+}
+
+public class UIInput : MonoBehaviour
+{
+    public string value = "";
+}
