@@ -38,7 +38,7 @@ public class App : SingletonMono<App>
 
 	public void SleepMode()
 	{
-		Screen.sleepTimeout = SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = Singleton<UserDataMgr>.Instance.m_db.optionData.sleepMode ? SleepTimeout.SystemSetting : SleepTimeout.NeverSleep;
 	}
 	
 	void Start ()

@@ -1,7 +1,7 @@
 /*
  * Upgrades a chosen weapon for gold. SetDataDest picks the weapon and triggers Refresh, which
- * shows its grade-based price and sizes a grid to the pet inventory size. OnButton_Enchant checks
- * the upgrade cap and the gold balance, spends the gold and raises the weapon's level. It then
+ * shows its grade-based price and sizes a grid to the weapon inventory size. OnButton_Enchant checks
+ * the enchant cap and the gold balance, spends the gold and raises the weapon's enchant. It then
  * refreshes this panel, the weapon menu and the weapon info panel so every view shows the new
  * values.
  */
@@ -62,7 +62,7 @@ public class GuiWeaponEnchant : SingletonUi<GuiWeaponEnchant> {
 		m_materialPet.Clear();
 
 		if( m_userPetDataDest != null ) {
-			TablePet.Param destPet = SingletonMono<TableMgr>.Instance.m_tablePet.Find( m_userPetDataDest.index );
+			TableWeapon.Param destPet = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find( m_userPetDataDest.index );
 			// The price depends only on grade, so every weapon of one grade costs the same to
 			// upgrade.
 			int gold = Func.GradeToEnchantPrice( destPet.Grade );
@@ -70,12 +70,12 @@ public class GuiWeaponEnchant : SingletonUi<GuiWeaponEnchant> {
 		}
 
 		int petDataCount = Singleton<UserDataMgr>.Instance.m_db.petDataList.Count;
-		int petInvenSize = Singleton<UserDataMgr>.Instance.m_db.petInvenSize;
+		int petInvenSize = Singleton<UserDataMgr>.Instance.m_db.weaponInvenSize;
 
 		// 그리드 갯수 맞추자.
 		List<Transform> listTransform = m_grid.GetChildList();
-		// Clones of the hidden template are added until the grid reaches petInvenSize; extra slots
-		// are never removed.
+		// Clones of the hidden template are added until the grid reaches weaponInvenSize; extra
+		// slots are never removed.
 		if( listTransform.Count != petInvenSize ) {
 			for( int i = 0; i < petInvenSize - listTransform.Count; i++ ) {
 				GameObject obj = Instantiate( m_gridPet ) as GameObject;
@@ -114,8 +114,8 @@ public class GuiWeaponEnchant : SingletonUi<GuiWeaponEnchant> {
 				continue;
 			}
 
-			TablePet.Param destPetData = SingletonMono<TableMgr>.Instance.m_tablePet.Find( m_userPetDataDest.index );
-			TablePet.Param griddevPetData = SingletonMono<TableMgr>.Instance.m_tablePet.Find( userData.index );
+			TableWeapon.Param destPetData = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find( m_userPetDataDest.index );
+			TableWeapon.Param griddevPetData = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find( userData.index );
 
 			// Only weapons of the target's grade count. Index advances once per counted weapon, so
 			// listTransform must hold at least that many slots.
@@ -157,7 +157,7 @@ public class GuiWeaponEnchant : SingletonUi<GuiWeaponEnchant> {
 		// balance.
 		SingletonUi<GuiMenu>.Instance.RefreshUserData();
 
-		m_userPetDataDest.level += 1;
+		m_userPetDataDest.enchant += 1;
 
 		Refresh();
 

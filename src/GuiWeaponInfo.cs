@@ -118,7 +118,7 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 		int levelUpPrice = Func.WeaponGradeToLevelUp(m_petData.Grade);
 		if (m_petData.Grade >= AppDef.WEAPON_MAX_GRADE) {
 			if (m_userPetData.level > 0) {
-				levelUpPrice += ((m_userPetData.level - 1) * 1000);
+				levelUpPrice += ((m_userPetData.level - 1) * 100);
 			}
 		}
 		m_labelLevelUpPrice.text = levelUpPrice.ToString();
@@ -205,6 +205,10 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 		if (m_userPetData == null) {
 			return;
 		}
+
+		SingletonUi<GuiWeaponEnchant>.Instance.Open();
+		SingletonUi<GuiWeaponEnchant>.Instance.Clear();
+		SingletonUi<GuiWeaponEnchant>.Instance.SetDataDest(m_userPetData);
 	}
 
 	public void OnButton_Mix()

@@ -1,0 +1,234 @@
+/*
+ * Does the Unity player's part: registers the three scenes the game loads with the objects the
+ * scripts expect, loads the title, runs frames on simulated time and carries out typed commands.
+ * It adds no game rules: every result comes from the game's own classes.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class GameHost
+{
+	static readonly Assembly s_game = typeof(StageGame).Assembly;
+
+	// Settings the player build fixes at build time; the engine stand-in reads its own.
+	public static void Setup()
+	{
+		string store = Environment.GetEnvironmentVariable("DW_STORE");
+		AppDef.STORE_TYPE = string.IsNullOrEmpty(store) ? AppDef.EStore.GOOGLE : (AppDef.EStore)Enum.Parse(typeof(AppDef.EStore), store, true);
+
+		SceneManager.RegisterScene("StageTitle", BuildTitle);
+		SceneManager.RegisterScene("Dungeon_1", () => BuildDungeon(6f));
+		SceneManager.RegisterScene("Dungeon_2", () => BuildDungeon(8f));
+	}
+
+	public static void Start()
+	{
+		SceneManager.LoadScene("StageTitle");
+		EngineLoop.RunFrame();
+	}
+
+	#region scenes
+	static void BuildTitle()
+	{
+		Transform ui = BuildCameras();
+		AddPanel(ui, "GuiTitle");
+
+		GameObject stage = new GameObject("StageTitle");
+		stage.SetActive(false);
+		StageTitle title = stage.AddComponent<StageTitle>();
+		AudioSource bgm = stage.AddComponent<AudioSource>();
+		SetField(title, "m_audioBgm", bgm);
+		stage.SetActive(true);
+	}
+
+	// A stage with two spawn groups of four points in front of the hero's spawn point.
+	static void BuildDungeon(float distance)
+	{
+		Transform ui = BuildCameras();
+		AddPanel(ui, "GuiMenu");
+		AddPanel(ui, "GuiPlayerSkill");
+		AddPanel(ui, "GuiTip");
+
+		GameObject stage = new GameObject("StageGame");
+		stage.SetActive(false);
+		StageGame game = stage.AddComponent<StageGame>();
+
+		List<GameObject> spawnList = new List<GameObject>();
+		for (int group = 0; group < 2; group++)
+		{
+			GameObject spawn = new GameObject("Spawn" + group);
+			spawn.transform.parent = stage.transform;
+			spawn.transform.position = new Vector3(group * 4f - 2f, 0f, distance);
+			for (int i = 0; i < 4; i++)
+			{
+				GameObject point = new GameObject("Point" + i);
+				point.transform.parent = spawn.transform;
+				point.transform.localPosition = new Vector3(i * 1.5f - 2.25f, 0f, 0f);
+				point.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+			}
+			spawnList.Add(spawn);
+		}
+		GameObject playerSpawn = new GameObject("PlayerSpawn");
+		playerSpawn.transform.parent = stage.transform;
+
+		SetField(game, "m_spawnList", spawnList);
+		SetField(game, "m_playerSpawnList", new List<Transform> { playerSpawn.transform });
+		stage.SetActive(true);
+	}
+
+	static Transform BuildCameras()
+	{
+		GameObject main = new GameObject("Main Camera");
+		main.tag = "MainCamera";
+		main.AddComponent<Camera>();
+		main.transform.position = new Vector3(0f, 10f, -8f);
+		main.transform.rotation = Quaternion.Euler(50f, 0f, 0f);
+
+		GameObject root = new GameObject("UI Root");
+		GameObject camera = new GameObject("Camera");
+		camera.transform.parent = root.transform;
+		camera.AddComponent<Camera>().orthographic = true;
+		return camera.transform;
+	}
+
+	static void AddPanel(Transform ui, string name)
+	{
+		GameObject panel = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Gui/" + name), ui);
+		panel.name = name;
+	}
+
+	static void SetField(object target, string name, object value)
+	{
+		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+	#endregion
+
+	#region commands
+	// Runs one command line; false once the game has quit.
+	public static bool Execute(string line)
+	{
+		string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0 || words[0].StartsWith("#"))
+			return true;
+
+		try
+		{
+			switch (words[0])
+			{
+				case "press": Press(words); break;
+				case "toggle": Toggle(words); break;
+				case "type": Find<UIInput>(Panel(words[1])).value = line.Trim().Split(' ', 3).ElementAtOrDefault(2) ?? string.Empty; break;
+				case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); break;
+				case "wait": EngineLoop.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); return Running();
+				case "show": Show(words.Length > 1 ? words[1] : null); return true;
+				case "quit": EngineLoop.Quit(); return false;
+				default: Console.WriteLine("? unknown command: " + words[0]); return true;
+			}
+		}
+		catch (Exception e)
+		{
+			Console.WriteLine("? " + (e.InnerException ?? e).Message);
+			return true;
+		}
+
+		EngineLoop.RunFrame();
+		return Running();
+	}
+
+	static bool Running()
+	{
+		if (!Application.isQuitRequested)
+			return true;
+		EngineLoop.Quit();
+		return false;
+	}
+
+	// press <Panel> <Method> [child name for a GameObject argument | row number]
+	static void Press(string[] words)
+	{
+		Component panel = Panel(words[1]);
+		string arg = words.Length > 3 ? words[3] : null;
+		Component target = panel;
+		MethodInfo method = Method(panel.GetType(), words[2]);
+		if (method == null)
+		{
+			Component[] rows = panel.GetComponentsInChildren<MonoBehaviour>().Where(c => Method(c.GetType(), words[2]) != null).ToArray();
+			target = rows[arg == null ? 0 : int.Parse(arg)];
+			method = Method(target.GetType(), words[2]);
+			arg = null;
+		}
+
+		object[] args = method.GetParameters().Length == 0 ? null : new object[] { Child(panel, arg).gameObject };
+		method.Invoke(target, args);
+	}
+
+	// toggle <Panel> <Handler> <ToggleName> on|off
+	static void Toggle(string[] words)
+	{
+		Component panel = Panel(words[1]);
+		UIToggle toggle = Child(panel, words[3]).GetComponent<UIToggle>();
+		toggle.value = words[4] == "on";
+		Method(panel.GetType(), words[2]).Invoke(panel, new object[] { toggle.gameObject });
+	}
+
+	// show: the open panels; show <Panel>: its active labels, fills, buttons, toggles and inputs.
+	static void Show(string name)
+	{
+		if (name == null)
+		{
+			GameObject ui = GameObject.Find("UI Root/Camera");
+			foreach (Transform child in ui.transform)
+				if (child.gameObject.activeSelf)
+					Console.WriteLine("open: " + child.name);
+			return;
+		}
+
+		Component panel = Panel(name);
+		foreach (Component c in panel.GetComponentsInChildren<Component>())
+		{
+			string path = Path(panel.transform, c.transform);
+			if (c is UILabel label && !string.IsNullOrEmpty(label.text))
+				Console.WriteLine(path + ": " + label.text.Replace("\n", " / "));
+			else if (c is UISprite sprite && sprite.fillAmount < 1f)
+				Console.WriteLine(path + ": fill " + sprite.fillAmount.ToString("0.00"));
+			else if (c is UIButton button && !button.isEnabled)
+				Console.WriteLine(path + ": disabled");
+			else if (c is UIToggle toggle)
+				Console.WriteLine(path + ": " + (toggle.value ? "on" : "off"));
+			else if (c is UIInput input)
+				Console.WriteLine(path + ": [" + input.value + "]");
+		}
+	}
+
+	static Component Panel(string name)
+	{
+		Type type = s_game.GetType(name) ?? throw new Exception("no panel type " + name);
+		UnityEngine.Object found = UnityEngine.Object.FindObjectOfType(type);
+		return found as Component ?? throw new Exception(name + " is not open");
+	}
+
+	static MethodInfo Method(Type type, string name)
+	{
+		return type.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+	}
+
+	static Transform Child(Component panel, string name)
+	{
+		return panel.GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == name) ?? throw new Exception("no child " + name);
+	}
+
+	static T Find<T>(Component panel) where T : Component
+	{
+		return panel.GetComponentInChildren<T>() ?? throw new Exception("no " + typeof(T).Name);
+	}
+
+	static string Path(Transform root, Transform t)
+	{
+		return t == root ? root.name : Path(root, t.parent) + "/" + t.name;
+	}
+	#endregion
+}
