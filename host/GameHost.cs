@@ -153,15 +153,20 @@ public static class GameHost
 		Component panel = Panel(words[1]);
 		string arg = words.Length > 3 ? words[3] : null;
 		Component target = panel;
-		MethodInfo method = Method(panel.GetType(), words[2]);
-		if (method == null)
+		int row = 0;
+		if ((arg != null && int.TryParse(arg, out row)) || Method(panel.GetType(), words[2]) == null)
 		{
-			Component[] rows = panel.GetComponentsInChildren<MonoBehaviour>().Where(c => Method(c.GetType(), words[2]) != null).ToArray();
-			target = rows[arg == null ? 0 : int.Parse(arg)];
-			method = Method(target.GetType(), words[2]);
+			// A row: the Nth component under the panel that has the handler.
+			target = panel.GetComponentsInChildren<MonoBehaviour>().Where(c => c != panel && Method(c.GetType(), words[2]) != null).ElementAt(row);
 			arg = null;
 		}
 
+		// NGUI sends no click from a disabled button (OnButton_Up is wired to m_btnUp).
+		FieldInfo field = target.GetType().GetField("m_btn" + words[2].Substring(words[2].IndexOf('_') + 1), BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+		if (field != null && field.GetValue(target) is UIButton button && !button.isEnabled)
+			throw new Exception(words[2] + ": the button is disabled");
+
+		MethodInfo method = Method(target.GetType(), words[2]);
 		object[] args = method.GetParameters().Length == 0 ? null : new object[] { Child(panel, arg).gameObject };
 		method.Invoke(target, args);
 	}
@@ -172,7 +177,9 @@ public static class GameHost
 		Component panel = Panel(words[1]);
 		UIToggle toggle = Child(panel, words[3]).GetComponent<UIToggle>();
 		toggle.value = words[4] == "on";
-		Method(panel.GetType(), words[2]).Invoke(panel, new object[] { toggle.gameObject });
+		// A toggle the view did not wire calls the handler named in the command.
+		if (toggle.onChange.Count == 0)
+			Method(panel.GetType(), words[2]).Invoke(panel, new object[] { toggle.gameObject });
 	}
 
 	// show: the open panels; show <Panel>: its active labels, fills, buttons, toggles and inputs.

@@ -15,9 +15,6 @@ public class Trail : MonoBehaviour
 
 	#region public
 
-	public bool IsEmit { get { return m_isEmit; } }
-	public int PointCount { get { return m_pointList.Count; } }
-
 	public void StartTrail()
 	{
 		m_isEmit = true;

@@ -1,5 +1,5 @@
 // Stand-in for the NGUI control library: button colour states, buttons, toggles and text input.
-// Handlers (OnButton_*, OnToggle_*) are called by whoever presses the control, not from here.
+// Button handlers (OnButton_*) are called by whoever presses the control; a toggle calls its onChange list.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -35,6 +35,8 @@ public class UIToggle : MonoBehaviour
     // Toggles sharing a non-zero group are exclusive: turning one on turns the others off.
     public int group = 0;
     public bool startsActive = false;
+    // Called with this toggle whenever its value changes, as the view wires them (OnToggle_*).
+    public List<EventDelegate> onChange = new List<EventDelegate>();
 
     private bool? m_value;
 
@@ -43,15 +45,19 @@ public class UIToggle : MonoBehaviour
         get { return m_value ?? startsActive; }
         set
         {
-            m_value = value;
+            if (value == this.value)
+                return;
             if (value && group != 0)
             {
                 foreach (UIToggle other in Object.FindObjectsOfType<UIToggle>(true))
                 {
                     if (other != this && other.group == group)
-                        other.m_value = false;
+                        other.value = false;
                 }
             }
+            m_value = value;
+            foreach (EventDelegate del in onChange)
+                del.Execute();
         }
     }
 }
