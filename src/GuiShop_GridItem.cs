@@ -330,15 +330,15 @@ public class GuiShop_GridItem : MonoBehaviour
             {
                 if (Application.platform == RuntimePlatform.Android)
                 {
-                    // The product id depends on the store. Samsung and Amazon builds use IapIOS,
-                    // the ONE store uses IapOneStore, and other Android stores use IapAOS. iPhone
+                    // The product id depends on the store. The ONE store uses IapOneStore, and
+                    // the other Android stores use IapAOS, the ids SamsungMgr registers. iPhone
                     // uses IapIOS or IapIOSAdv depending on FREE_VERSION. An empty id starts
                     // nothing, and no reward is granted in this method for a started purchase.
                     if (AppDef.STORE_TYPE == AppDef.EStore.SAMSUNG ||
                         AppDef.STORE_TYPE == AppDef.EStore.AMAZON)
                     {
-                        if (!string.IsNullOrEmpty(m_shopData.IapIOS))
-                            SingletonMono<SamsungMgr>.Instance.Purchase(m_shopData.IapIOS);
+                        if (!string.IsNullOrEmpty(m_shopData.IapAOS))
+                            SingletonMono<SamsungMgr>.Instance.Purchase(m_shopData.IapAOS);
                     }
                     else if (AppDef.STORE_TYPE == AppDef.EStore.ONE)
                     {

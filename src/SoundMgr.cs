@@ -1,8 +1,8 @@
 /*
  * Plays sounds by name. Each name gets its own AudioSource on this object, with the clip
  * "Sound/<name>" loaded on first use (or by PreLoad). "Field" is the music and follows the BGM
- * option; every other name is an effect and follows the SFX option. Music that is switched off
- * keeps playing silently, so switching it on again resumes it.
+ * option; every other name is an effect and follows the SFX option. The music loops, and when it
+ * is switched off it keeps playing silently, so switching it on again resumes it.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -78,6 +78,7 @@ public class SoundMgr : SingletonMono<SoundMgr>
 		{
 			source = gameObject.AddComponent<AudioSource>();
 			source.clip = SingletonMono<AssetBundleMgr>.Instance.Load("Sound/" + name, typeof(AudioClip)) as AudioClip;
+			source.loop = name == BGM_NAME;
 			m_sourceMap.Add(name, source);
 		}
 		return source;
