@@ -123,6 +123,7 @@ public static class GameHost
 				case "toggle": Toggle(words); break;
 				case "type": Find<UIInput>(Panel(words[1])).value = line.Trim().Split(' ', 3).ElementAtOrDefault(2) ?? string.Empty; break;
 				case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); break;
+				case "tap": Tap(float.Parse(words[1]), float.Parse(words[2])); break;
 				case "wait": EngineLoop.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); return Running();
 				case "show": Show(words.Length > 1 ? words[1] : null); return true;
 				case "quit": EngineLoop.Quit(); return false;
@@ -145,6 +146,14 @@ public static class GameHost
 			return true;
 		EngineLoop.Quit();
 		return false;
+	}
+
+	// tap <x> <y>: the screen is touched at that pixel for one frame.
+	static void Tap(float x, float y)
+	{
+		Input.SetMouse(new Vector3(x, y, 0f), true);
+		EngineLoop.RunFrame();
+		Input.SetMouse(Input.mousePosition, false);
 	}
 
 	// press <Panel> <Method> [child name for a GameObject argument | row number]

@@ -43,6 +43,18 @@ public class StageTests : GameTest
 	}
 
 	[Fact]
+	public void Job2_ATapOnAMonsterMakesTheHeroChaseAndKillIt()
+	{
+		EnterGame();
+		Run("wait 2");
+		Vector3 view = Camera.main.WorldToViewportPoint(Monsters[0].Collider.transform.position);
+		Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0} {1}", view.x * Screen.width, view.y * Screen.height), "wait 5");
+
+		Assert.False(Hero.IsAutoAttack);
+		Assert.True(Db.dungeonData.killMonster > 0);
+	}
+
+	[Fact]
 	public void Job3_SkillButtonsCastWithCooldownAndAutoSkillCastsTheRest()
 	{
 		EnterGame();

@@ -90,7 +90,7 @@ namespace UnityEngine
     {
         private static readonly HashSet<KeyCode> s_pending = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> s_down = new HashSet<KeyCode>();
-        private static bool s_mouseHeld, s_mouseDownPending, s_mouseDown;
+        private static bool s_mouseHeld;
 
         public static Vector3 mousePosition { get; private set; }
 
@@ -99,36 +99,29 @@ namespace UnityEngine
         public static void SetMouse(Vector3 position, bool down)
         {
             mousePosition = position;
-            if (down && !s_mouseHeld)
-                s_mouseDownPending = true;
             s_mouseHeld = down;
         }
 
         public static bool GetKeyDown(KeyCode key) => s_down.Contains(key);
-        public static bool GetKey(KeyCode key) => s_down.Contains(key);
         public static bool GetMouseButton(int button) => button == 0 && s_mouseHeld;
-        public static bool GetMouseButtonDown(int button) => button == 0 && s_mouseDown;
 
         // Called by the engine loop at the start and the end of each frame.
         internal static void BeginFrame()
         {
             s_down.UnionWith(s_pending);
             s_pending.Clear();
-            s_mouseDown = s_mouseDownPending;
-            s_mouseDownPending = false;
         }
 
         internal static void EndFrame()
         {
             s_down.Clear();
-            s_mouseDown = false;
         }
 
         internal static void Reset()
         {
             s_pending.Clear();
             EndFrame();
-            s_mouseHeld = s_mouseDownPending = false;
+            s_mouseHeld = false;
             mousePosition = Vector3.zero;
         }
     }

@@ -17,8 +17,6 @@ namespace UnityEngine
         public static float deltaTime => s_inFixedUpdate ? fixedDeltaTime : unscaledDeltaTime * timeScale;
         public static float unscaledDeltaTime { get; private set; }
         public static float time => (float)s_time;
-        public static float unscaledTime => (float)s_unscaledTime;
-        public static float realtimeSinceStartup => (float)s_unscaledTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }

@@ -7,13 +7,11 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
         private bool m_playing;
         private float m_time;
-        private float m_oneShotLeft;
 
-        public bool isPlaying => m_playing || m_oneShotLeft > 0f;
+        public bool isPlaying => m_playing;
 
         public void Play()
         {
@@ -24,12 +22,6 @@ namespace UnityEngine
         public void Stop()
         {
             m_playing = false;
-            m_oneShotLeft = 0f;
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-        {
-            if (clip != null) m_oneShotLeft = Mathf.Max(m_oneShotLeft, clip.length);
         }
 
         private void OnEnable()
@@ -41,10 +33,8 @@ namespace UnityEngine
 
         private void Update()
         {
-            float dt = Time.unscaledDeltaTime;
-            m_oneShotLeft -= dt;
             if (!m_playing) return;
-            m_time += dt;
+            m_time += Time.unscaledDeltaTime;
             if (!loop && m_time >= clip.length) m_playing = false;
         }
     }

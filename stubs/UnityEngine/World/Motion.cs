@@ -172,7 +172,6 @@ namespace UnityEngine
 
         public List<State> states = new List<State>();
         public float speed = 1f;
-        private readonly Dictionary<string, int> m_ints = new Dictionary<string, int>();
         private State m_current;
         private float m_time;
 
@@ -180,7 +179,6 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value)
         {
-            m_ints[name] = value;
             if (name != "animation") return;
             State next = states.Find(s => s.value == value);
             if (next != null && next != Current)
@@ -189,8 +187,6 @@ namespace UnityEngine
                 m_time = 0f;
             }
         }
-
-        public int GetInteger(string name) => m_ints.TryGetValue(name, out int v) ? v : 0;
 
         public bool IsInTransition(int layerIndex) => false;
 

@@ -126,7 +126,8 @@ namespace UnityEngine
         public Vector3 point;
         public float distance;
         public Collider collider;
-        public Transform transform => collider != null ? collider.transform : null;
+        // As in Unity: the rigidbody's transform when the collider belongs to one.
+        public Transform transform => rigidbody != null ? rigidbody.transform : collider != null ? collider.transform : null;
         public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
@@ -144,18 +145,6 @@ namespace UnityEngine
 
         public static int NameToLayer(string layerName) => Layers.TryGetValue(layerName, out int n) ? n : -1;
 
-        public static string LayerToName(int layer)
-        {
-            foreach (var kv in Layers) if (kv.Value == layer) return kv.Key;
-            return "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string name in layerNames) { int n = NameToLayer(name); if (n >= 0) mask |= 1 << n; }
-            return mask;
-        }
     }
 
     public static class Physics
