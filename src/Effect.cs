@@ -6,17 +6,14 @@
  */
 using UnityEngine;
 
-public class Effect : MonoBehaviour
+public class Effect : PoolItem
 {
-	private string m_prefab;
 	private Transform m_parent;
 	private Vector3 m_offset = Vector3.zero;
 	private float m_lifeTime;
 	private float m_currentTime;
 
 	#region public
-
-	public string Prefab { get { return m_prefab; } set { m_prefab = value; } }
 
 	public void Play(Vector3 pos, Transform parent, float lifeTime)
 	{
@@ -33,18 +30,10 @@ public class Effect : MonoBehaviour
 		gameObject.SetActive(true);
 	}
 
-	public void Stop()
+	public override void Stop()
 	{
 		m_parent = null;
-		gameObject.SetActive(false);
-	}
-
-	public void TimeScale(float timeScale)
-	{
-		foreach (Animator animator in GetComponentsInChildren<Animator>(true))
-		{
-			animator.speed = timeScale;
-		}
+		base.Stop();
 	}
 
 	#endregion public

@@ -8,7 +8,7 @@
  */
 using UnityEngine;
 
-public class Shot : MonoBehaviour
+public class Shot : PoolItem
 {
 	// Player reads Straight and Monster reads Direct for the same kind of shot.
 	public enum EType
@@ -18,7 +18,6 @@ public class Shot : MonoBehaviour
 		Straight = Direct,
 	}
 
-	private string m_prefab;
 	private Unit m_owner;
 	private string m_attackName;
 	private Unit m_target;
@@ -31,7 +30,6 @@ public class Shot : MonoBehaviour
 
 	public Unit Owner { get { return m_owner; } }
 	public string AttackName { get { return m_attackName; } }
-	public string Prefab { get { return m_prefab; } set { m_prefab = value; } }
 
 	public void Play(TableShot.Param data, Unit owner, Vector3 start, Vector3 dir, Unit target)
 	{
@@ -57,18 +55,10 @@ public class Shot : MonoBehaviour
 		gameObject.SetActive(true);
 	}
 
-	public void Stop()
+	public override void Stop()
 	{
 		m_target = null;
-		gameObject.SetActive(false);
-	}
-
-	public void TimeScale(float timeScale)
-	{
-		foreach (Animator animator in GetComponentsInChildren<Animator>(true))
-		{
-			animator.speed = timeScale;
-		}
+		base.Stop();
 	}
 
 	#endregion public
