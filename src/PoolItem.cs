@@ -1,6 +1,6 @@
 /*
- * A piece pooled by PoolMgr (an Effect or a Shot): the prefab it was made from, Stop that hides it
- * back into the pool, and TimeScale that sets the speed of the animators under it.
+ * A piece pooled by PoolMgr (an Effect, a Shot, an ItemDrop): the prefab it was made from, Stop
+ * that hides it back into the pool, and TimeScale that sets the speed of the animators under it.
  */
 using UnityEngine;
 

@@ -1,7 +1,7 @@
 /*
- * Base of the managers that pool pieces made from prefabs by path (EffectMgr, ShotMgr), the way
- * DamageCriticalMgr pools its popups: an inactive piece of the same prefab is reused, else the
- * prefab is instantiated under the manager. Stop hides every piece, Clear destroys the pool, and
+ * Base of the managers that pool pieces made from prefabs by path (EffectMgr, ShotMgr, ItemMgr),
+ * the way DamageCriticalMgr pools its popups: an inactive piece of the same prefab is reused, else
+ * the prefab is instantiated under the manager. Stop hides every piece, Clear destroys the pool, and
  * TimeScale sets the animation speed of every piece, now and for the ones made later.
  */
 using UnityEngine;
