@@ -1,6 +1,6 @@
 // Stand-in link to the game server (stubs/GameServer): the packet key both ends use, and the server
-// address setting DW_SERVER_URL (read on each request; default http://127.0.0.1:10000/). This file is
-// also compiled into stubs/GameServer, so the key lives in one place.
+// address setting DW_SERVER_URL (read on each request; default http://127.0.0.1:10000/). The server
+// in stubs/GameServer reads the key from here too, so it lives in one place.
 using System;
 
 namespace Platform
