@@ -52,6 +52,13 @@ public static class GameHost
 		AddPanel(ui, "GuiMenu");
 		AddPanel(ui, "GuiPlayerSkill");
 		AddPanel(ui, "GuiTip");
+		// The popup managers keep their labels under the UI root, as the scene places them.
+		foreach (Type popups in new[] { typeof(HpMgr), typeof(DamageNumberMgr), typeof(DamageCriticalMgr), typeof(DamageMissMgr) })
+		{
+			GameObject manager = new GameObject(popups.Name);
+			manager.transform.parent = ui;
+			manager.AddComponent(popups);
+		}
 
 		GameObject stage = new GameObject("StageGame");
 		stage.SetActive(false);
@@ -123,6 +130,7 @@ public static class GameHost
 				case "toggle": Toggle(words); break;
 				case "type": Find<UIInput>(Panel(words[1])).value = line.Trim().Split(' ', 3).ElementAtOrDefault(2) ?? string.Empty; break;
 				case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); break;
+				case "pause": EngineLoop.Pause(words[1] == "on"); break;
 				case "tap": Tap(float.Parse(words[1]), float.Parse(words[2])); break;
 				case "wait": EngineLoop.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); return Running();
 				case "show": Show(words.Length > 1 ? words[1] : null); return true;
@@ -165,14 +173,21 @@ public static class GameHost
 		int row = 0;
 		if ((arg != null && int.TryParse(arg, out row)) || Method(panel.GetType(), words[2]) == null)
 		{
-			// A row: the Nth component under the panel that has the handler.
-			target = panel.GetComponentsInChildren<MonoBehaviour>().Where(c => c != panel && Method(c.GetType(), words[2]) != null).ElementAt(row);
+			// A row: the Nth component under the panel that has the handler, hidden rows counted.
+			target = panel.GetComponentsInChildren<MonoBehaviour>(true).Where(c => c != panel && Method(c.GetType(), words[2]) != null).ElementAtOrDefault(row)
+				?? throw new Exception(words[2] + ": no such button");
 			arg = null;
 		}
 
-		// NGUI sends no click from a disabled button (OnButton_Up is wired to m_btnUp).
-		FieldInfo field = target.GetType().GetField("m_btn" + words[2].Substring(words[2].IndexOf('_') + 1), BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-		if (field != null && field.GetValue(target) is UIButton button && !button.isEnabled)
+		// NGUI sends no click from a hidden or disabled button: OnButton_Up is wired to m_btnUp, else to
+		// a child BtnUp; a row without one is its own button, a GameObject argument is the button pressed.
+		string name = words[2].Substring(words[2].IndexOf('_') + 1);
+		FieldInfo field = target.GetType().GetField("m_btn" + name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+		object button = arg != null ? Child(panel, arg).gameObject
+			: field?.GetValue(target) ?? target.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == "Btn" + name)?.gameObject ?? target.gameObject;
+		if (!((button as GameObject) ?? ((Component)button).gameObject).activeInHierarchy)
+			throw new Exception(words[2] + ": the button is hidden");
+		if (button is UIButton uiButton && !uiButton.isEnabled)
 			throw new Exception(words[2] + ": the button is disabled");
 
 		MethodInfo method = Method(target.GetType(), words[2]);
@@ -185,10 +200,13 @@ public static class GameHost
 	{
 		Component panel = Panel(words[1]);
 		UIToggle toggle = Child(panel, words[3]).GetComponent<UIToggle>();
+		MethodInfo method = Method(panel.GetType(), words[2]) ?? throw new Exception(words[2] + ": no such toggle handler");
+		if (!toggle.gameObject.activeInHierarchy)
+			throw new Exception(words[3] + ": the toggle is hidden");
 		toggle.value = words[4] == "on";
 		// A toggle the view did not wire calls the handler named in the command.
 		if (toggle.onChange.Count == 0)
-			Method(panel.GetType(), words[2]).Invoke(panel, new object[] { toggle.gameObject });
+			method.Invoke(panel, new object[] { toggle.gameObject });
 	}
 
 	// show: the open panels; show <Panel>: its active labels, fills, buttons, toggles and inputs.
@@ -198,7 +216,7 @@ public static class GameHost
 		{
 			GameObject ui = GameObject.Find("UI Root/Camera");
 			foreach (Transform child in ui.transform)
-				if (child.gameObject.activeSelf)
+				if (child.gameObject.activeSelf && child.name.StartsWith("Gui"))
 					Console.WriteLine("open: " + child.name);
 			return;
 		}
@@ -227,14 +245,15 @@ public static class GameHost
 		return found as Component ?? throw new Exception(name + " is not open");
 	}
 
+	// Only public handlers: the ones a view can wire to a button or toggle.
 	static MethodInfo Method(Type type, string name)
 	{
-		return type.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		return type.GetMethod(name, BindingFlags.Instance | BindingFlags.Public);
 	}
 
 	static Transform Child(Component panel, string name)
 	{
-		return panel.GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == name) ?? throw new Exception("no child " + name);
+		return panel.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == name) ?? throw new Exception("no child " + name);
 	}
 
 	static T Find<T>(Component panel) where T : Component

@@ -1,6 +1,6 @@
 /*
  * Starts the game as the player would and reads commands from standard input, one a line:
- * press, toggle, type, key, wait, show, quit (see README). End of input quits as well.
+ * press, toggle, type, key, tap, pause, wait, show, quit (see README). End of input quits as well.
  */
 using System;
 

@@ -37,7 +37,7 @@ public class MenuTests : GameTest
 		Assert.False(show.activeSelf);
 
 		foreach (string pair in new[] { "Skill GuiSkill", "Item GuiItem", "Stat GuiStat", "Option GuiOption", "Rebirth GuiRebirth",
-			"Shop GuiShop", "Mission GuiMission", "Costume GuiCostume", "Help GuiHelp", "Coupon GuiCoupon", "Monster GuiPet",
+			"Shop GuiShop", "Mission GuiMission", "Costume GuiCostume", "Help GuiHelp", "Monster GuiPet",
 			"Weapon GuiWeapon", "Hero GuiPlayerInfo", "Box GuiBox", "Dungeon GuiDungeon", "Boss GuiBoss" })
 		{
 			string[] words = pair.Split(' ');

@@ -23,6 +23,14 @@ public class ShopTests : GameTest
 		return shown;
 	}
 
+	// The coupon button shows in Korean only.
+	void OpenCoupon()
+	{
+		Run("press GuiMenu OnButton_Option", "toggle GuiOption OnToggle_Language TabKorean on", "press GuiOption Close", "press GuiMenu OnButton_Coupon");
+	}
+
+	static string Msg(string key) => "m_msg: " + SingletonMono<TableMgr>.Instance.m_tableText.GetText(key);
+
 	string Coupon(string code)
 	{
 		Run("type GuiCoupon " + code, "press GuiCoupon OnButton_Ok");
@@ -213,15 +221,15 @@ public class ShopTests : GameTest
 	public void LocalCouponsPayOnceEach()
 	{
 		EnterGame();
-		Run("press GuiMenu OnButton_Coupon");
+		OpenCoupon();
 		string[] codes = { "CP00001", "CP500", "CP00777", "CP01000", "CP01111" };
 		foreach (string code in codes)
-			Assert.Contains("m_msg: Coupon reward received.", Coupon(code));
+			Assert.Contains(Msg("coupon_complete"), Coupon(code));
 		Assert.Equal(50 + 50 + 77 + 100 + 111, Db.userInfo.luby);
 
 		foreach (string code in codes)
-			Assert.Contains("m_msg: This coupon has already been used.", Coupon(code.ToLowerInvariant()));
-		Assert.Contains("m_msg: This coupon does not exist.", Coupon(""));
+			Assert.Contains(Msg("coupon_already_use"), Coupon(code.ToLowerInvariant()));
+		Assert.Contains(Msg("coupon_not_exist"), Coupon(""));
 		Assert.Equal(388, Db.userInfo.luby);
 	}
 
@@ -229,20 +237,20 @@ public class ShopTests : GameTest
 	public void ServerCouponsPayOnceAndOneTypeAMonth()
 	{
 		EnterGame();
-		Run("press GuiMenu OnButton_Coupon");
+		OpenCoupon();
 		WithServer(() =>
 		{
-			Assert.Contains("m_msg: Coupon reward received.", Coupon("DWLUBY100"));
-			Assert.Contains("m_msg: This coupon has already been used.", Coupon("DWLUBY100"));
-			Assert.Contains("m_msg: This coupon does not exist.", Coupon("NOSUCH"));
+			Assert.Contains(Msg("coupon_complete"), Coupon("DWLUBY100"));
+			Assert.Contains(Msg("coupon_already_use"), Coupon("DWLUBY100"));
+			Assert.Contains(Msg("coupon_not_exist"), Coupon("NOSUCH"));
 			// Another type-1 code: the server pays it, the game refuses it this month.
-			Assert.Contains("m_msg: You have already used this kind of coupon this month.", Coupon("DWLUBY50"));
+			Assert.Contains(Msg("coupon_already_account"), Coupon("DWLUBY50"));
 			Assert.Equal(100, Db.userInfo.luby);
 
 			// A type used last month is free again.
 			Db.month = "200001";
 			Db.useCouponType.Add("2");
-			Assert.Contains("m_msg: Coupon reward received.", Coupon("DWGOLD5000"));
+			Assert.Contains(Msg("coupon_complete"), Coupon("DWGOLD5000"));
 		});
 		Assert.Equal(new BigInteger(5000), Singleton<UserDataMgr>.Instance.Gold);
 		Assert.Equal(new[] { "2" }, Db.useCouponType);

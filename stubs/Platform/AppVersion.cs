@@ -1,5 +1,7 @@
 // Stand-in for the app and market version look-ups: the installed app's version name, and the version
-// the store offers for it (the same one here, so no update is found).
+// the store offers for it (DW_MARKET_VERSION, by default the installed one, so no update is found).
+using System;
+
 namespace Platform
 {
     public static class AppVersion
@@ -11,7 +13,8 @@ namespace Platform
 
         public static string Market(string appId)
         {
-            return Installed();
+            string market = Environment.GetEnvironmentVariable("DW_MARKET_VERSION");
+            return string.IsNullOrEmpty(market) ? Installed() : market;
         }
     }
 }
