@@ -40,5 +40,6 @@ public class AndroidPlayGameMgr : SingletonMono<AndroidPlayGameMgr>
         // 클라우드 데이터로 교체 (SetData 가 바로 저장)
         Singleton<UserDataMgr>.Instance.SetData(data);
         SingletonUi<GuiMenu>.Instance.RefreshUserData();
+        SingletonUi<GuiMenu>.Instance.RefreshFloor();
     }
 }

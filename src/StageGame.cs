@@ -462,12 +462,12 @@ public class StageGame : StageBase
     // 펫 파견
     public void TeamOutPet(PetData userPetData)
     {
-        // Removes only the first pet whose table index matches; the break matters because the list
+        // Removes the unit built from this pet's own record; the break matters because the list
         // is changed inside the loop.
         for (int i = 0; i < m_petList.Count; i++)
         {
             Monster t = m_petList[i];
-            if (t.PetData.Index == userPetData.index)
+            if (t.UserPetData == userPetData)
             {
                 DestroyImmediate(t.gameObject);
                 m_petList.Remove(t);

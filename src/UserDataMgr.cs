@@ -443,18 +443,19 @@ public class UserDataMgr : Singleton<UserDataMgr>
     }
 
     /// <summary>
-    /// Below floor 100 there is no reward. Otherwise the reward is floor times floor over 150, plus
-    /// 34, rounded down. For example, floor 150 gives 150 + 34 = 184, and floor 100 gives 66.67 +
-    /// 34, which becomes 100.
+    /// Below floor 100 of the current dungeon there is no reward. Otherwise the reward is floor
+    /// times floor over 150, plus 34, rounded down. For example, floor 150 gives 150 + 34 = 184,
+    /// and floor 100 gives 66.67 + 34, which becomes 100.
     /// </summary>
     public int GetRebirthReward()
     {
-        if (m_db.dungeonData.floor < 100)
+        int floor = GetDungeonData().floor;
+        if (floor < 100)
         {
             return 0;
         }
 
-        float exp = m_db.dungeonData.floor * (m_db.dungeonData.floor / 150f);
+        float exp = floor * (floor / 150f);
         exp += 34;
         return Mathf.FloorToInt(exp);
     }

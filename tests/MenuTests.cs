@@ -57,9 +57,14 @@ public class MenuTests : GameTest
 		Run("press GuiMenu OnButton_Item", "press GuiItem OnButton_Up 0", "press GuiItem OnButton_Up 0");
 		Assert.Equal("850", Db.userInfo.gold);
 		Assert.Equal(2, Db.FindItemData(0).level);
-		Assert.Contains("m_labelLevel: LV. 2/10", Show("GuiItem"));
+		string weaponTab = Show("GuiItem");
+		Assert.Contains("m_labelLevel: LV. 2/10", weaponTab);
+		Assert.DoesNotContain("ScrollArmor", weaponTab);
 
-		Run("toggle GuiItem OnToggle_Type TabArmor on", "press GuiItem OnButton_Up 5");
+		// Each tab shows only its own list; a row of the hidden one can't be pressed.
+		Run("toggle GuiItem OnToggle_Type TabArmor on", "press GuiItem OnButton_Up 5", "press GuiItem OnButton_Up 0");
+		Assert.DoesNotContain("ScrollWeapon", Show("GuiItem"));
+		Assert.Equal(2, Db.FindItemData(0).level);
 		Assert.Equal(1, Db.FindItemData(100).level);
 		Assert.Equal(3, Db.FindMissionData(5).count);
 		Assert.Contains("m_labelGold: 800", Show("GuiMenu"));
@@ -340,16 +345,21 @@ public class MenuTests : GameTest
 	{
 		EnterGame();
 		Db.userInfo.luby = 500;
-		Run("press GuiMenu OnButton_Option", "press GuiOption OnButton_Save");
+		Run("press GuiMenu OnButton_Option");
+		Db.dungeonData.floor = 5;
+		Run("press GuiOption OnButton_Save");
 		Assert.Contains("[Games] cloud saved", Output.ToString());
 		Db.userInfo.luby = 0;
+		Db.dungeonData.floor = 1;
 		Run("press GuiOption OnButton_Load");
 		Assert.Contains("Loading the cloud data replaces your current data.", Show("GuiMsgBox"));
 		Run("press GuiMsgBox OnButton_Cancel");
 		Assert.Equal(0, Db.userInfo.luby);
 		Run("press GuiOption OnButton_Load", "press GuiMsgBox OnButton_Ok");
 		Assert.Equal(500, Db.userInfo.luby);
-		Assert.Contains("m_labelLuby: 500", Show("GuiMenu"));
+		string menu = Show("GuiMenu");
+		Assert.Contains("m_labelLuby: 500", menu);
+		Assert.Contains("m_labelFloor: 5F", menu);
 	}
 
 	// Android posts each new top floor to its games service, iOS to Game Center; the menu's button

@@ -72,13 +72,17 @@ public class PetWeaponTests : GameTest
 		Assert.Same(pet, unit.UserPetData);
 		Assert.InRange(unit.transform.position.x - Hero.transform.position.x, -1.2f, -0.8f);
 
+		// A second pet of the same kind in slot 2: taking it off removes its own unit.
 		Run("press GuiPet Close");
+		Pet(5, 5).equip = 2;
+		Run("quit");
 		Boot();
 		EnterGame();
-		unit = Assert.Single(Field<List<Monster>>(Stage, "m_petList"));
-		Run("press GuiMenu OnButton_Monster", "press GuiPet OnButton_Pet 0", "press GuiPetInfo OnButton_TeamOut");
-		Assert.Equal(0, Db.petDataList[0].equip);
-		Assert.Empty(Field<List<Monster>>(Stage, "m_petList"));
+		List<Monster> pets = Field<List<Monster>>(Stage, "m_petList");
+		unit = pets.Single(p => p.UserPetData.level == 5);
+		Run("press GuiMenu OnButton_Monster", "press GuiPet OnButton_Pet 1", "press GuiPetInfo OnButton_TeamOut");
+		Assert.Equal(0, Db.petDataList[1].equip);
+		Assert.Same(Db.petDataList[0], Assert.Single(pets).UserPetData);
 		Assert.True(unit == null);
 	}
 
@@ -145,6 +149,7 @@ public class PetWeaponTests : GameTest
 		Gold = 500;
 		WeaponData sword = Weapon(1);
 		Transform hand = Field<Transform>(Hero, "m_weaponR");
+		Assert.Equal("scythe", hand.Cast<Transform>().Single().name);
 		Run("press GuiMenu OnButton_Weapon", "press GuiWeapon OnButton_Weapon 0", "press GuiWeaponInfo OnButton_TeamIn");
 		Assert.Equal("sword(Clone)", hand.Cast<Transform>().Single().name);
 		Assert.Contains("GuiWeapon/m_labelLevel: LV.1/10", Show("GuiWeapon"));

@@ -36,7 +36,7 @@ public class PlatformTests : GameTest
 
 		Run("press GuiHelp OnButton_Close", "wait 2.5");
 		Assert.False(SingletonUi<GuiFloor>.Instance.IsOpen());
-		Stage.TeamOutPet(pet);
+		Stage.TeamOutPet(Db.petDataList[0]);
 		Assert.False(team.gameObject.activeSelf);
 	}
 

@@ -143,6 +143,13 @@ public class StageTests : GameTest
 		Assert.Empty(Db.skillDataList);
 		Assert.Contains("m_labelFloor: 1F", Show("GuiMenu"));
 		Assert.NotEmpty(Monsters);
+
+		// In Hard the reward comes from Hard's own floor.
+		Db.dungeon2Data.floor = 120;
+		Run("press GuiMenu OnButton_Dungeon", "press GuiDungeon OnButton_Hard", "wait 3", "press GuiMenu OnButton_Rebirth");
+		Assert.Contains("m_labelReward: Reward: 130 blue stones", Show("GuiRebirth"));
+		Run("press GuiRebirth OnButton_Ok", "wait 2");
+		Assert.Equal((237, 1), (Db.userInfo.blueStone, Db.dungeon2Data.floor));
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
-// Stand-in for the NGUI control library: button colour states, buttons, toggles and text input.
+// Stand-in for the NGUI control library: button colour states, buttons, toggles with their toggled
+// objects, and text input.
 // Button handlers (OnButton_*) are called by whoever presses the control; a toggle calls its onChange list.
 using System.Collections.Generic;
 using UnityEngine;
@@ -59,6 +60,24 @@ public class UIToggle : MonoBehaviour
             foreach (EventDelegate del in onChange)
                 del.Execute();
         }
+    }
+}
+
+// A tab's own content: shown while the toggle on the same object is on, hidden while it is off.
+public class UIToggledObjects : MonoBehaviour
+{
+    public List<GameObject> activate = new List<GameObject>();
+
+    private void Awake()
+    {
+        GetComponent<UIToggle>().onChange.Add(new EventDelegate { target = this, methodName = "Toggle" });
+        Toggle();
+    }
+
+    private void Toggle()
+    {
+        foreach (GameObject go in activate)
+            go.SetActive(GetComponent<UIToggle>().value);
     }
 }
 
