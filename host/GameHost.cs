@@ -183,9 +183,11 @@ public static class GameHost
 		// a child BtnUp; a row without one is its own button, a GameObject argument is the button pressed.
 		string name = words[2].Substring(words[2].IndexOf('_') + 1);
 		FieldInfo field = target.GetType().GetField("m_btn" + name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-		object button = arg != null ? Child(panel, arg).gameObject
-			: field?.GetValue(target) ?? target.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == "Btn" + name)?.gameObject ?? target.gameObject;
-		if (!((button as GameObject) ?? ((Component)button).gameObject).activeInHierarchy)
+		object button = field?.GetValue(target);
+		GameObject pressed = arg != null ? Child(panel, arg).gameObject
+			: (button as Component)?.gameObject ?? button as GameObject
+			?? target.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == "Btn" + name)?.gameObject ?? target.gameObject;
+		if (!pressed.activeInHierarchy)
 			throw new Exception(words[2] + ": the button is hidden");
 		if (button is UIButton uiButton && !uiButton.isEnabled)
 			throw new Exception(words[2] + ": the button is disabled");

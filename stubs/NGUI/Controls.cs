@@ -76,8 +76,9 @@ public class UIToggledObjects : MonoBehaviour
 
     private void Toggle()
     {
+        bool on = GetComponent<UIToggle>().value;
         foreach (GameObject go in activate)
-            go.SetActive(GetComponent<UIToggle>().value);
+            go.SetActive(on);
     }
 }
 
