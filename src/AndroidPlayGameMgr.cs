@@ -38,8 +38,11 @@ public class AndroidPlayGameMgr : SingletonMono<AndroidPlayGameMgr>
         }
 
         // 클라우드 데이터로 교체 (SetData 가 바로 저장)
+        // Then the dungeon is rebuilt from the loaded records, as the dungeon buttons do; the new
+        // stage's Init relabels the menu.
         Singleton<UserDataMgr>.Instance.SetData(data);
-        SingletonUi<GuiMenu>.Instance.RefreshUserData();
-        SingletonUi<GuiMenu>.Instance.RefreshFloor();
+        var currentStage = SingletonMono<StageMgr>.Instance.CurrentStage as StageGame;
+        if (currentStage != null) currentStage.ClearAll();
+        SingletonMono<StageMgr>.Instance.ChangeStage(EStage.Game);
     }
 }

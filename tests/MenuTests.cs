@@ -347,6 +347,7 @@ public class MenuTests : GameTest
 		Db.userInfo.luby = 500;
 		Run("press GuiMenu OnButton_Option");
 		Db.dungeonData.floor = 5;
+		Db.petDataList.Add(new PetData { index = 5, level = 1, equip = 1 });
 		Run("press GuiOption OnButton_Save");
 		Assert.Contains("[Games] cloud saved", Output.ToString());
 		Db.userInfo.luby = 0;
@@ -355,8 +356,11 @@ public class MenuTests : GameTest
 		Assert.Contains("Loading the cloud data replaces your current data.", Show("GuiMsgBox"));
 		Run("press GuiMsgBox OnButton_Cancel");
 		Assert.Equal(0, Db.userInfo.luby);
-		Run("press GuiOption OnButton_Load", "press GuiMsgBox OnButton_Ok");
+		Db.petDataList.Clear();
+		Run("press GuiOption OnButton_Load", "press GuiMsgBox OnButton_Ok", "wait 3");
 		Assert.Equal(500, Db.userInfo.luby);
+		// The dungeon is rebuilt from the loaded copy: its team pet is in it.
+		Assert.Same(Db.petDataList[0], Assert.Single(Field<List<Monster>>(Stage, "m_petList")).UserPetData);
 		string menu = Show("GuiMenu");
 		Assert.Contains("m_labelLuby: 500", menu);
 		Assert.Contains("m_labelFloor: 5F", menu);
