@@ -82,8 +82,10 @@ public class GuiMsgBox : SingletonUi<GuiMsgBox>
 
 		Close();
 
-		// Unlike OK, Cancel sets the time scale back to 1 without checking IsShowMenu.
-		Time.timeScale = 1.0f;
+		if (SingletonMono<StageMgr>.Instance.IsShowMenu == false)
+		{
+			SingletonMono<StageMgr>.Instance.TimeScale(1);
+		}
 
 		if (m_eventReceiver == null || string.IsNullOrEmpty(m_funcCancel) == true)
 		{

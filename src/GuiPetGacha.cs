@@ -377,7 +377,7 @@ public class GuiPetGacha : SingletonUi<GuiPetGacha>
         {
             TablePet.Param result = RandomSpecialSummon();
             PetData petData = new PetData();
-            if (petData != null)
+            if (result != null)
             {
                 petData.index = result.Index;
                 petData.level = 1;
@@ -394,7 +394,7 @@ public class GuiPetGacha : SingletonUi<GuiPetGacha>
         {
             TablePet.Param result = RandomSSSSummon();
             PetData petData = new PetData();
-            if (petData != null)
+            if (result != null)
             {
                 petData.index = result.Index;
                 petData.level = 1;

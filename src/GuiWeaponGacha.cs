@@ -163,8 +163,8 @@ public class GuiWeaponGacha : SingletonUi<GuiWeaponGacha> {
 		resultPetList.Clear();
 
 		bool haveSpecial = false;
-		// Ten rolls use RandomSpecialSummon, then one more weapon is always added, so eleven
-		// weapons result; OnButton_Summon10 checks for room for eleven.
+		// Ten rolls use RandomSpecialSummon, then one more weapon is added, so eleven weapons
+		// result unless a drawn pool is empty; OnButton_Summon10 checks for room for eleven.
 		for( int i = 0; i < 10; i++ ) {
 			TableWeapon.Param resultPet = RandomSpecialSummon();
 			if( resultPet != null ) {
@@ -191,7 +191,7 @@ public class GuiWeaponGacha : SingletonUi<GuiWeaponGacha> {
 			TableWeapon.Param resultPet = RandomSpecialSummon();
 
 			WeaponData userPetData = new WeaponData();
-			if( userPetData != null ) {
+			if( resultPet != null ) {
 				userPetData.index = resultPet.Index;
 				userPetData.level = 1;
 				userPetData.enchant = 0;
@@ -205,7 +205,7 @@ public class GuiWeaponGacha : SingletonUi<GuiWeaponGacha> {
 			TableWeapon.Param resultPet = RandomSSSSummon();
 
 			WeaponData userPetData = new WeaponData();
-			if( userPetData != null ) {
+			if( resultPet != null ) {
 				userPetData.index = resultPet.Index;
 				userPetData.level = 1;
 				userPetData.enchant = 0;

@@ -38,10 +38,6 @@ public class GuiWeapon_GridWeapon : MonoBehaviour
 
 	public void SetData(WeaponData userWeaponData)
 	{
-		if (m_userWeaponData != null) {
-			m_userWeaponData.equip = 0;
-		}
-
 		m_userWeaponData = userWeaponData;
 		m_weaponData = TableMgr.Instance.m_tableWeapon.Find(m_userWeaponData.index);
 		if (m_weaponData == null) {
