@@ -655,7 +655,7 @@ public class Monster : Unit {
 
 		while(m_eState == EState.Death) {
 			// Ends when either animation check says the death clip is no longer playing.
-			if(IsAnimPlay() == false || m_ani.IsPlaying("Death") == false) {
+			if(IsAnimPlay() == false || (m_ani != null && m_ani.IsPlaying("Death") == false)) {
 				m_eState = EState.End;
 			}
 

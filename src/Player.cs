@@ -672,9 +672,10 @@ public class Player : Unit {
 							m_attackName = string.Format("Attack{0}", m_attackCount);
 							SetAnimation(m_attackName);
 
-							// Movement and sound settings are reloaded from the new swing's first
-							// row.
+							// Frame length, movement and sound settings are reloaded from the new
+							// swing's first row.
 							fsm = fsmList[m_attackName][0];
+							frameTime = fsm.Frame / AppDef.ANI_FRAME_RATE;
 							moveDelayTime = fsm.MoveStartFrame / AppDef.ANI_FRAME_RATE;
 							moveTime = fsm.MoveEndFrame / AppDef.ANI_FRAME_RATE;
 							moveSpeed = fsm.MoveSpeed;
@@ -1047,12 +1048,6 @@ public class Player : Unit {
 
 				TableFsm.Param fsm = fsmList[attackName][0];
 
-				// Damage interrupts only Idle, so moves, attacks and skills keep running while
-				// hit.
-				if (m_eState == EState.Idle) {
-					m_eState = EState.Damage;
-				}
-
 				if (m_guiHp == null) {
 					m_guiHp = SingletonMono<HpMgr>.Instance.Play(this);
 				}
@@ -1112,6 +1107,8 @@ public class Player : Unit {
 				// The HP is saved to user data so State_Init restores it on the next spawn.
 				Singleton<UserDataMgr>.Instance.m_db.heroHp = m_curHp;
 
+				// Damage interrupts only Idle, so moves, attacks and skills keep running while
+				// hit; a missed hit returned above without it.
 				if (m_curHp > 0) {
 					if (m_eState == EState.Idle) {
 						m_eState = EState.Damage;

@@ -70,6 +70,9 @@ public class StageTitle : StageBase
             }
         }
         // Weapons are refreshed for reused and newly created players alike.
-        m_player.RefreshWeapon();
+        if (m_player != null)
+        {
+            m_player.RefreshWeapon();
+        }
     }
 }

@@ -246,9 +246,9 @@ public class Unit : MonoBehaviour
             {
                 if (m_animator.GetCurrentAnimatorStateInfo(0).IsName(m_curAniStateName) == true)
                 {
-                    // Compares the state's length with its normalizedTime. For example, a length
-                    // of 1.5 and a normalizedTime of 0.8 returns true.
-                    return m_animator.GetCurrentAnimatorStateInfo(0).length > m_animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+                    // normalizedTime counts plays of the state, so it plays until it reaches 1. For
+                    // example, a normalizedTime of 0.8 returns true.
+                    return m_animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1.0f;
                 }
                 else
                 {

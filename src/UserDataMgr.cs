@@ -420,9 +420,8 @@ public class UserDataMgr : Singleton<UserDataMgr>
             }
             catch (Exception e)
             {
-                // If decryption fails, the text is parsed as plain JSON, and encryption stays off
-                // for every later Save and GetData call.
-                m_isEncrypt = !m_isEncrypt;
+                // If decryption fails, the text is parsed as plain JSON; Save still encrypts it,
+                // as Load expects.
             }
         }
 
@@ -552,14 +551,10 @@ public class UserDataMgr : Singleton<UserDataMgr>
         {
             userMission.count += 1;
         }
-        else
-        {
-            // The menu badge is updated only on calls made when the count is already full. For
-            // example, with Size 3, calls one to three raise the count to 3, and the fourth call
-            // updates the badge instead.
-            bool newMission = UserDataMgr.Instance.m_db.IsNewMission();
-            SingletonUi<GuiMenu>.Instance.NewActive(newMission);
-        }
+
+        // The menu badge is updated on every call, so it shows as soon as the count reaches Size.
+        bool newMission = UserDataMgr.Instance.m_db.IsNewMission();
+        SingletonUi<GuiMenu>.Instance.NewActive(newMission);
 
         SingletonUi<GuiMission>.Instance.Refresh();
     }

@@ -364,6 +364,12 @@ public class MenuTests : GameTest
 		string menu = Show("GuiMenu");
 		Assert.Contains("m_labelLuby: 500", menu);
 		Assert.Contains("m_labelFloor: 5F", menu);
+
+		// A cloud copy in plain JSON loads too, and is saved encrypted, so the next start reads it.
+		System.IO.File.WriteAllText(System.IO.Path.Combine(DataDir, "cloud_save.dat"), JsonUtility.ToJson(Db).Replace("\"luby\":500", "\"luby\":321"));
+		Run("press GuiMenu OnButton_Option", "press GuiOption OnButton_Load", "press GuiMsgBox OnButton_Ok", "wait 3");
+		Boot();
+		Assert.Equal(321, Db.userInfo.luby);
 	}
 
 	// Android posts each new top floor to its games service, iOS to Game Center; the menu's button

@@ -40,6 +40,16 @@ public class StageTests : GameTest
 		Assert.Contains("LabelFloor: 2", Show("GuiFloor"));
 		Assert.Contains("m_labelFloor: 2F", Show("GuiMenu"));
 		Assert.NotEmpty(Monsters);
+
+		// Each swing of a combo lasts its own Frame time: the third 21 frames, not the first's 15.
+		float third = 0f;
+		for (int i = 0; i < 900 && !(third > 0f && Hero.State != Unit.EState.Attack); i++)
+		{
+			EngineLoop.RunFrame();
+			if (Hero.State == Unit.EState.Attack && Hero.AttackName == "Attack3")
+				third = Math.Max(third, Field<float>(Hero, "m_stateTime"));
+		}
+		Assert.InRange(third, 0.65f, 0.75f);
 	}
 
 	[Fact]

@@ -50,6 +50,7 @@ namespace UnityStandardAssets.ImageEffects
         {
             if (HasMeshes() && currentTris == totalWidth * totalHeight)
                 return meshes;
+            Cleanup();
 
             int maxTris = 21666; // quads per mesh (approximately)
             int totalQuads = totalWidth * totalHeight;
