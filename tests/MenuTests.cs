@@ -1,5 +1,5 @@
-// Jobs 9-18 (the menu and its screens: equipment, skills, stats, hero info, missions, help and tips,
-// costume and box, options, ranking) through host commands, then the rules they rest on.
+// The menu and its screens (equipment, skills, stats, hero info, missions, help and tips, costume
+// and box, options, ranking) through host commands, then the rules they rest on.
 using System;
 using System.Collections.Generic;
 using System.Linq;

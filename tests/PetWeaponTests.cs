@@ -1,4 +1,4 @@
-// Jobs 19-24 (pets and weapons) pressed as the host presses them, then the rules they rest on:
+// Pets and weapons pressed as the host presses them, then the rules they rest on:
 // gacha refusals and the ten-pull guarantee, selling, enchant and mix, slots, the weapon grade-up.
 using System.Collections.Generic;
 using System.Linq;
@@ -41,7 +41,7 @@ public class PetWeaponTests : GameTest
 
 	static int Cells(string shown) => shown.Split('\n').Count(line => line.Contains("/m_grid/") && line.Contains("m_labelGrade"));
 
-	#region jobs
+	#region play
 	[Fact]
 	public void PetGachaPullsPayAddPetsAndSaveAtOnce()
 	{

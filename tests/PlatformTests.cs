@@ -1,5 +1,5 @@
-// Job 30: fade, loading bar, floor banner, pet markers and the camera image effects; job 31: the
-// store-specific start and the sign-in at the title.
+// Fade, loading bar, floor banner, pet markers and the camera image effects; the store-specific
+// start and the sign-in at the title.
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;

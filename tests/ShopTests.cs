@@ -1,4 +1,4 @@
-// Jobs 25-29: the shop's luby, ad and cash rows, the ads around menus, and coupons (local and server).
+// The shop's luby, ad and cash rows, the ads around menus, and coupons (local and server).
 using System;
 using System.IO;
 using System.Net;

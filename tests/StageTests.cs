@@ -1,4 +1,4 @@
-// Jobs 2-8 (battle and floors, skills, dungeons, boss mode, rebirth, save, quit) and the rules they
+// Battle and floors, skills, dungeons, boss mode, rebirth, save and quit, and the rules they
 // rest on: floor clears, death, level up, rebirth floor, daily counters, boss limit, the save file.
 using System;
 using System.IO;
@@ -21,9 +21,9 @@ public class StageTests : GameTest
 			Run("wait 0.5");
 	}
 
-	#region jobs
+	#region play
 	[Fact]
-	public void Job2_AutoBattleClearsFloorsWithExperienceDropsAndHitDisplays()
+	public void AutoBattleClearsFloorsWithExperienceDropsAndHitDisplays()
 	{
 		EnterGame();
 		Run("toggle GuiMenu OnToggle_AutoAttack BtnAutoAttack on");
@@ -53,7 +53,7 @@ public class StageTests : GameTest
 	}
 
 	[Fact]
-	public void Job2_ATapOnAMonsterMakesTheHeroChaseAndKillIt()
+	public void ATapOnAMonsterMakesTheHeroChaseAndKillIt()
 	{
 		EnterGame();
 		Run("wait 2");
@@ -65,7 +65,7 @@ public class StageTests : GameTest
 	}
 
 	[Fact]
-	public void Job3_SkillButtonsCastWithCooldownAndAutoSkillCastsTheRest()
+	public void SkillButtonsCastWithCooldownAndAutoSkillCastsTheRest()
 	{
 		EnterGame();
 		Run("press GuiPlayerSkill OnButton_Skill BtnSkill_1");
@@ -82,7 +82,7 @@ public class StageTests : GameTest
 	}
 
 	[Fact]
-	public void Job4_DungeonSelectReloadsWithItsOwnFloorRecord()
+	public void DungeonSelectReloadsWithItsOwnFloorRecord()
 	{
 		Db.dungeonData.floor = 5;
 		EnterGame();
@@ -98,7 +98,7 @@ public class StageTests : GameTest
 	}
 
 	[Fact]
-	public void Job5_BossRunScoresDamageToTheBossAndReturnsToNormalPlay()
+	public void BossRunScoresDamageToTheBossAndReturnsToNormalPlay()
 	{
 		float bossTime = AppDef.BOSS_TIME;
 		AppDef.BOSS_TIME = 15;
@@ -134,7 +134,7 @@ public class StageTests : GameTest
 	}
 
 	[Fact]
-	public void Job6_RebirthAtRebirthFloorPaysBlueStonesAndResetsProgress()
+	public void RebirthAtRebirthFloorPaysBlueStonesAndResetsProgress()
 	{
 		Db.dungeonData.floor = 100;
 		Db.userInfo.level = 40;
@@ -163,7 +163,7 @@ public class StageTests : GameTest
 	}
 
 	[Fact]
-	public void Job7_SaveIsEncryptedInItsWrapperAndLoadsOnTheNextStart()
+	public void SaveIsEncryptedInItsWrapperAndLoadsOnTheNextStart()
 	{
 		EnterGame();
 		Run("toggle GuiMenu OnToggle_AutoAttack BtnAutoAttack on", "wait 10");
@@ -191,7 +191,7 @@ public class StageTests : GameTest
 	}
 
 	[Fact]
-	public void Job8_EscapeAsksConfirmingQuitsAndSavesAndPausingSaves()
+	public void EscapeAsksConfirmingQuitsAndSavesAndPausingSaves()
 	{
 		EnterGame();
 		Run("key Escape");

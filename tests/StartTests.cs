@@ -1,4 +1,4 @@
-// Job 1 (start): the title, the touch, the fade and loading bar into Dungeon_1, and the first fight.
+// The start: the title, the touch, the fade and loading bar into Dungeon_1, and the first fight.
 using UnityEngine;
 using Xunit;
 
