@@ -31,8 +31,8 @@ public class GuiWeaponEnchant : SingletonUi<GuiWeaponEnchant> {
 	/// Weapon being upgraded; Refresh's candidate loop and OnButton_Enchant both read it, so
 	/// SetDataDest must set it first.
 	/// </summary>
-	private WeaponData m_userPetDataDest = null;
-	private List<WeaponData> m_userPetDataMaterialList = new List<WeaponData>();
+	private WeaponData m_userWeaponDataDest = null;
+	private List<WeaponData> m_userWeaponDataMaterialList = new List<WeaponData>();
 	#endregion
 
 	#region Member Function
@@ -42,18 +42,18 @@ public class GuiWeaponEnchant : SingletonUi<GuiWeaponEnchant> {
 	public override void Close() {
 		base.Close();
 	}
-	public void SetDataDest( WeaponData userPetData ) {
-		m_userPetDataDest = userPetData;
+	public void SetDataDest( WeaponData userWeaponData ) {
+		m_userWeaponDataDest = userWeaponData;
 		Refresh();
 	}
-	public void SetDataMaterial( WeaponData userPetData ) {
+	public void SetDataMaterial( WeaponData userWeaponData ) {
 		// 더이상 필요없음.
 	}
 	public void Clear() {
 		m_destPet.Clear();
 		m_materialPet.Clear();
-		m_userPetDataDest = null;
-		m_userPetDataMaterialList.Clear();
+		m_userWeaponDataDest = null;
+		m_userWeaponDataMaterialList.Clear();
 	}
 	public void Refresh() {
 		m_gridPet.SetActive( false );
@@ -61,23 +61,23 @@ public class GuiWeaponEnchant : SingletonUi<GuiWeaponEnchant> {
 		m_destPet.Clear();
 		m_materialPet.Clear();
 
-		if( m_userPetDataDest != null ) {
-			TableWeapon.Param destPet = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find( m_userPetDataDest.index );
+		if( m_userWeaponDataDest != null ) {
+			TableWeapon.Param destWeapon = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find( m_userWeaponDataDest.index );
 			// The price depends only on grade, so every weapon of one grade costs the same to
 			// upgrade.
-			int gold = Func.GradeToEnchantPrice( destPet.Grade );
+			int gold = Func.GradeToEnchantPrice( destWeapon.Grade );
 			m_labelPrice.text = Func.ConvertGold( gold.ToString() );
 		}
 
 		int petDataCount = Singleton<UserDataMgr>.Instance.m_db.petDataList.Count;
-		int petInvenSize = Singleton<UserDataMgr>.Instance.m_db.weaponInvenSize;
+		int weaponInvenSize = Singleton<UserDataMgr>.Instance.m_db.weaponInvenSize;
 
 		// 그리드 갯수 맞추자.
 		List<Transform> listTransform = m_grid.GetChildList();
 		// Clones of the hidden template are added until the grid reaches weaponInvenSize; extra
 		// slots are never removed.
-		if( listTransform.Count != petInvenSize ) {
-			for( int i = 0; i < petInvenSize - listTransform.Count; i++ ) {
+		if( listTransform.Count != weaponInvenSize ) {
+			for( int i = 0; i < weaponInvenSize - listTransform.Count; i++ ) {
 				GameObject obj = Instantiate( m_gridPet ) as GameObject;
 				if( obj == null ) {
 					continue;
@@ -109,17 +109,17 @@ public class GuiWeaponEnchant : SingletonUi<GuiWeaponEnchant> {
 		for( int i = 0; i < Singleton<UserDataMgr>.Instance.m_db.weaponDataList.Count; i++ ) {
 			WeaponData userData = Singleton<UserDataMgr>.Instance.m_db.weaponDataList[i];
 			// Equipped weapons and the weapon being upgraded are left out of the candidates.
-			if( userData.equip > 0 || userData == m_userPetDataDest ) {
+			if( userData.equip > 0 || userData == m_userWeaponDataDest ) {
 				// 착용중 또는 강화재료됨.
 				continue;
 			}
 
-			TableWeapon.Param destPetData = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find( m_userPetDataDest.index );
-			TableWeapon.Param griddevPetData = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find( userData.index );
+			TableWeapon.Param destWeaponData = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find( m_userWeaponDataDest.index );
+			TableWeapon.Param gridWeaponData = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find( userData.index );
 
 			// Only weapons of the target's grade count. Index advances once per counted weapon, so
 			// listTransform must hold at least that many slots.
-			if( destPetData.Grade != griddevPetData.Grade ) {
+			if( destWeaponData.Grade != gridWeaponData.Grade ) {
 				// 등급 다름.
 				continue;
 			}
@@ -133,16 +133,16 @@ public class GuiWeaponEnchant : SingletonUi<GuiWeaponEnchant> {
 	public void OnButton_Enchant() {
 		Singleton<GuiMgr>.Instance.Button_Sound();
 
-		TableWeapon.Param destPet = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find( m_userPetDataDest.index );
+		TableWeapon.Param destWeapon = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find( m_userWeaponDataDest.index );
 		// At the cap the message box appears and no gold is spent.
-		if( m_userPetDataDest.enchant >= destPet.MaxEnchant ) {
+		if( m_userWeaponDataDest.enchant >= destWeapon.MaxEnchant ) {
 			string message = SingletonMono<TableMgr>.Instance.m_tableText.GetText( "pet_levelup_max" );
 			SingletonUi<GuiMsgBox>.Instance.Open( message, GuiMsgBox.EType.Ok, null, string.Empty, string.Empty );
 
 			return;
 		}
 
-		int gold = Func.GradeToEnchantPrice( destPet.Grade );
+		int gold = Func.GradeToEnchantPrice( destWeapon.Grade );
 		// For example, a price of 500 with 400 gold shows the not-enough-gold message and changes
 		// nothing.
 		if( gold > Singleton<UserDataMgr>.Instance.Gold ) {
@@ -157,7 +157,7 @@ public class GuiWeaponEnchant : SingletonUi<GuiWeaponEnchant> {
 		// balance.
 		SingletonUi<GuiMenu>.Instance.RefreshUserData();
 
-		m_userPetDataDest.enchant += 1;
+		m_userWeaponDataDest.enchant += 1;
 
 		Refresh();
 

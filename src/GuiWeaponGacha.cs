@@ -33,7 +33,7 @@ public class GuiWeaponGacha : SingletonUi<GuiWeaponGacha> {
 		base.Close();
 	}
 	private void NormalSummon() {
-		TableWeapon.Param resultPet = null;
+		TableWeapon.Param resultWeapon = null;
 		List<TableWeapon.Param> pool = null;
 
 		// 70% = 1~2성
@@ -65,24 +65,24 @@ public class GuiWeaponGacha : SingletonUi<GuiWeaponGacha> {
 		// Random.Range with int bounds excludes the upper bound, so index runs from 0 to
 		// pool.Count - 1.
 		int index = Random.Range( 0, pool.Count );
-		resultPet = pool[index];
+		resultWeapon = pool[index];
 
-		if( resultPet != null ) {
+		if( resultWeapon != null ) {
 			// 결과창 우선
 			SingletonUi<GuiWeaponGachaResult>.Instance.Open();
-			SingletonUi<GuiWeaponGachaResult>.Instance.SetData( resultPet );
+			SingletonUi<GuiWeaponGachaResult>.Instance.SetData( resultWeapon );
 		}
 
 		// 인벤에 등록
-		WeaponData userPetData = new WeaponData();
-		if( userPetData != null ) {
-			userPetData.index = resultPet.Index;
+		WeaponData userWeaponData = new WeaponData();
+		if( userWeaponData != null ) {
+			userWeaponData.index = resultWeapon.Index;
 			// New weapons start at level 1, with no enchant and unequipped, so GuiWeapon.Refresh
 			// does not equip them.
-			userPetData.level = 1;
-			userPetData.enchant = 0;
-			userPetData.equip = 0;
-			Singleton<UserDataMgr>.Instance.m_db.weaponDataList.Add( userPetData );
+			userWeaponData.level = 1;
+			userWeaponData.enchant = 0;
+			userWeaponData.equip = 0;
+			Singleton<UserDataMgr>.Instance.m_db.weaponDataList.Add( userWeaponData );
 			SingletonUi<GuiWeapon>.Instance.Refresh();
 		}
 
@@ -96,7 +96,7 @@ public class GuiWeaponGacha : SingletonUi<GuiWeaponGacha> {
 	}
 
 	private void SpecialSummon() {
-		TableWeapon.Param resultPet = null;
+		TableWeapon.Param resultWeapon = null;
 		List<TableWeapon.Param> pool = null;
 
 		// 70% 5성
@@ -129,22 +129,22 @@ public class GuiWeaponGacha : SingletonUi<GuiWeaponGacha> {
 		}
 
 		int index = Random.Range( 0, pool.Count );
-		resultPet = pool[index];
+		resultWeapon = pool[index];
 
 		// Here the inventory entry is added only when a table entry was drawn.
-		if( resultPet != null ) {
+		if( resultWeapon != null ) {
 			// 결과창 우선
 			SingletonUi<GuiWeaponGachaResult>.Instance.Open();
-			SingletonUi<GuiWeaponGachaResult>.Instance.SetData( resultPet );
+			SingletonUi<GuiWeaponGachaResult>.Instance.SetData( resultWeapon );
 
 			// 인벤에 등록
-			WeaponData userPetData = new WeaponData();
-			if( userPetData != null ) {
-				userPetData.index = resultPet.Index;
-				userPetData.level = 1;
-				userPetData.enchant = 0;
-				userPetData.equip = 0;
-				Singleton<UserDataMgr>.Instance.m_db.weaponDataList.Add( userPetData );
+			WeaponData userWeaponData = new WeaponData();
+			if( userWeaponData != null ) {
+				userWeaponData.index = resultWeapon.Index;
+				userWeaponData.level = 1;
+				userWeaponData.enchant = 0;
+				userWeaponData.equip = 0;
+				Singleton<UserDataMgr>.Instance.m_db.weaponDataList.Add( userWeaponData );
 				SingletonUi<GuiWeapon>.Instance.Refresh();
 			}
 		}
@@ -159,28 +159,28 @@ public class GuiWeaponGacha : SingletonUi<GuiWeaponGacha> {
 	}
 
 	private void SpecialSummon10() {
-		List<WeaponData> resultPetList = new List<WeaponData>();
-		resultPetList.Clear();
+		List<WeaponData> resultWeaponList = new List<WeaponData>();
+		resultWeaponList.Clear();
 
 		bool haveSpecial = false;
 		// Ten rolls use RandomSpecialSummon, then one more weapon is added, so eleven weapons
 		// result unless a drawn pool is empty; OnButton_Summon10 checks for room for eleven.
 		for( int i = 0; i < 10; i++ ) {
-			TableWeapon.Param resultPet = RandomSpecialSummon();
-			if( resultPet != null ) {
+			TableWeapon.Param resultWeapon = RandomSpecialSummon();
+			if( resultWeapon != null ) {
 				// haveSpecial records whether any of the ten came from a grade 6 entry.
-				if( resultPet.Grade == 6 ) {
+				if( resultWeapon.Grade == 6 ) {
 					haveSpecial = true;
 				}
 
-				WeaponData userPetData = new WeaponData();
-				if( userPetData != null ) {
-					userPetData.index = resultPet.Index;
-					userPetData.level = 1;
-					userPetData.enchant = 0;
-					userPetData.equip = 0;
-					Singleton<UserDataMgr>.Instance.m_db.weaponDataList.Add( userPetData );
-					resultPetList.Add( userPetData );
+				WeaponData userWeaponData = new WeaponData();
+				if( userWeaponData != null ) {
+					userWeaponData.index = resultWeapon.Index;
+					userWeaponData.level = 1;
+					userWeaponData.enchant = 0;
+					userWeaponData.equip = 0;
+					Singleton<UserDataMgr>.Instance.m_db.weaponDataList.Add( userWeaponData );
+					resultWeaponList.Add( userWeaponData );
 					SingletonUi<GuiWeapon>.Instance.Refresh();
 				}
 			}
@@ -188,40 +188,40 @@ public class GuiWeaponGacha : SingletonUi<GuiWeaponGacha> {
 
 		// 스페셜이 없으면 스페셜 보장
 		if( haveSpecial ) {
-			TableWeapon.Param resultPet = RandomSpecialSummon();
+			TableWeapon.Param resultWeapon = RandomSpecialSummon();
 
-			WeaponData userPetData = new WeaponData();
-			if( resultPet != null ) {
-				userPetData.index = resultPet.Index;
-				userPetData.level = 1;
-				userPetData.enchant = 0;
-				userPetData.equip = 0;
-				Singleton<UserDataMgr>.Instance.m_db.weaponDataList.Add( userPetData );
-				resultPetList.Add( userPetData );
+			WeaponData userWeaponData = new WeaponData();
+			if( resultWeapon != null ) {
+				userWeaponData.index = resultWeapon.Index;
+				userWeaponData.level = 1;
+				userWeaponData.enchant = 0;
+				userWeaponData.equip = 0;
+				Singleton<UserDataMgr>.Instance.m_db.weaponDataList.Add( userWeaponData );
+				resultWeaponList.Add( userWeaponData );
 				SingletonUi<GuiWeapon>.Instance.Refresh();
 			}
 		}
 		else {
-			TableWeapon.Param resultPet = RandomSSSSummon();
+			TableWeapon.Param resultWeapon = RandomSSSSummon();
 
-			WeaponData userPetData = new WeaponData();
-			if( resultPet != null ) {
-				userPetData.index = resultPet.Index;
-				userPetData.level = 1;
-				userPetData.enchant = 0;
-				userPetData.equip = 0;
-				Singleton<UserDataMgr>.Instance.m_db.weaponDataList.Add( userPetData );
-				resultPetList.Add( userPetData );
+			WeaponData userWeaponData = new WeaponData();
+			if( resultWeapon != null ) {
+				userWeaponData.index = resultWeapon.Index;
+				userWeaponData.level = 1;
+				userWeaponData.enchant = 0;
+				userWeaponData.equip = 0;
+				Singleton<UserDataMgr>.Instance.m_db.weaponDataList.Add( userWeaponData );
+				resultWeaponList.Add( userWeaponData );
 				SingletonUi<GuiWeapon>.Instance.Refresh();
 			}
 		}
 
 		// 결과창 표시
 		SingletonUi<GuiWeaponGachaResult10>.Instance.Open();
-		SingletonUi<GuiWeaponGachaResult10>.Instance.SetData( resultPetList );
+		SingletonUi<GuiWeaponGachaResult10>.Instance.SetData( resultWeaponList );
 		// GuiWeaponGachaResult10.SetData reads the list at once and keeps no reference, so
 		// clearing it afterwards leaves the shown grid intact.
-		resultPetList.Clear();
+		resultWeaponList.Clear();
 
 		// 저장
 		Singleton<UserDataMgr>.Instance.Save();
@@ -236,7 +236,7 @@ public class GuiWeaponGacha : SingletonUi<GuiWeaponGacha> {
 	/// the chosen pool is empty; the caller adds it to the inventory.
 	/// </summary>
 	private TableWeapon.Param RandomSpecialSummon() {
-		TableWeapon.Param resultPet = null;
+		TableWeapon.Param resultWeapon = null;
 		List<TableWeapon.Param> pool = null;
 
 		// 70% 5성
@@ -269,15 +269,15 @@ public class GuiWeaponGacha : SingletonUi<GuiWeaponGacha> {
 		}
 
 		int index = Random.Range( 0, pool.Count );
-		resultPet = pool[index];
+		resultWeapon = pool[index];
 
-		return resultPet;
+		return resultWeapon;
 	}
 	/// <summary>
 	/// Draws uniformly from grade 6 only, returning null if that pool is empty.
 	/// </summary>
 	private TableWeapon.Param RandomSSSSummon() {
-		TableWeapon.Param resultPet = null;
+		TableWeapon.Param resultWeapon = null;
 		List<TableWeapon.Param> pool = null;
 
 		pool = SingletonMono<TableMgr>.Instance.m_tableWeapon.GetGradeList( 6 );
@@ -287,9 +287,9 @@ public class GuiWeaponGacha : SingletonUi<GuiWeaponGacha> {
 		}
 
 		int index = Random.Range( 0, pool.Count );
-		resultPet = pool[index];
+		resultWeapon = pool[index];
 
-		return resultPet;
+		return resultWeapon;
 	}
 
 	public void OnButton_Summon() {

@@ -26,16 +26,16 @@ public class GuiWeaponGachaResult10 : SingletonUi<GuiWeaponGachaResult10> {
 	public override void Close() {
 		base.Close();
 	}
-	public void SetData( List<WeaponData> resultPetList ) {
+	public void SetData( List<WeaponData> resultWeaponList ) {
 		// Clones copy the template's inactive state, which is why each new slot is activated after
 		// it is added.
 		m_gridPet.SetActive( false );
 		
 		// 슬롯 갯수 동일하게
 		List<Transform> listTransform = m_grid.GetChildList();
-		if( listTransform.Count != resultPetList.Count ) {
+		if( listTransform.Count != resultWeaponList.Count ) {
 			// 만들어 주자
-			for( int i = 0; i < resultPetList.Count - listTransform.Count; i++ ) {
+			for( int i = 0; i < resultWeaponList.Count - listTransform.Count; i++ ) {
 				GameObject obj = Instantiate( m_gridPet ) as GameObject;
 				if( obj == null ) {
 					continue;
@@ -66,8 +66,8 @@ public class GuiWeaponGachaResult10 : SingletonUi<GuiWeaponGachaResult10> {
 
 		// Index advances only when a slot has the grid script, so results fill consecutive
 		// scripted slots in list order.
-		for( int i = 0; i < resultPetList.Count; i++ ) {
-			WeaponData userData = resultPetList[i];
+		for( int i = 0; i < resultWeaponList.Count; i++ ) {
+			WeaponData userData = resultWeaponList[i];
 			TableWeapon.Param tableData = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find( userData.index );
 
 			GuiWeapon_GridWeapon script = listTransform[index].GetComponent<GuiWeapon_GridWeapon>();

@@ -35,9 +35,9 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 	private UILabel		m_labelSellGrade	= null;
 
 	private GameObject	m_weapon			= null;
-	private WeaponData	m_userPetData		= null;
+	private WeaponData	m_userWeaponData		= null;
 
-	private TableWeapon.Param m_petData		= null;
+	private TableWeapon.Param m_weaponData		= null;
 
 	public override void Open()
 	{
@@ -49,11 +49,11 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 		base.Close();
 	}
 
-	public void SetData(WeaponData userPetData)
+	public void SetData(WeaponData userWeaponData)
 	{
-		m_userPetData = userPetData;
-		m_petData = TableMgr.Instance.m_tableWeapon.Find(m_userPetData.index);
-		if (m_petData == null) {
+		m_userWeaponData = userWeaponData;
+		m_weaponData = TableMgr.Instance.m_tableWeapon.Find(m_userWeaponData.index);
+		if (m_weaponData == null) {
 			return;
 		}
 
@@ -61,7 +61,7 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 		m_btnTeamIn.SetActive(false);
 		m_btnTeamOut.SetActive(false);
 
-		if (userPetData.equip > 0) {
+		if (userWeaponData.equip > 0) {
 			m_btnTeamOut.SetActive(true);
 		}
 		else {
@@ -73,7 +73,7 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 		m_btnLocked.SetActive(false);
 		m_btnUnLocked.SetActive(false);
 
-		if (userPetData.locked) {
+		if (userWeaponData.locked) {
 			m_objLocked.SetActive(true);
 			m_btnUnLocked.SetActive(true);
 		}
@@ -82,7 +82,7 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 		}
 
 		string text = TableMgr.Instance.m_tableText.GetText("pet_info_sell_grade");
-		m_labelSellGrade.text = string.Format(text, Func.GradeToString(m_petData.Grade));
+		m_labelSellGrade.text = string.Format(text, Func.GradeToString(m_weaponData.Grade));
 
 		m_labelGrade.gameObject.SetActive(true);
 		m_labelLevel.gameObject.SetActive(true);
@@ -93,7 +93,7 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 			m_weapon = null;
 		}
 
-		GameObject prefab = SingletonMono<AssetBundleMgr>.Instance.Load(m_petData.Prefab, typeof(GameObject)) as GameObject;
+		GameObject prefab = SingletonMono<AssetBundleMgr>.Instance.Load(m_weaponData.Prefab, typeof(GameObject)) as GameObject;
 		GameObject obj = GameObject.Instantiate(prefab) as GameObject;
 		if (obj != null) {
 			obj.name = prefab.name;
@@ -108,26 +108,26 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 
 	public void Refresh()
 	{
-		m_labelLevel.text = string.Format("LV.{0}/{1}", m_userPetData.level, m_petData.MaxLevel);
+		m_labelLevel.text = string.Format("LV.{0}/{1}", m_userWeaponData.level, m_weaponData.MaxLevel);
 		m_labelExp.fillAmount = 0.0f;
 
 		// 등급
-		m_labelGrade.text = Func.GradeToString(m_petData.Grade);
+		m_labelGrade.text = Func.GradeToString(m_weaponData.Grade);
 
 		// 레벨, 등급업 비용
-		int levelUpPrice = Func.WeaponGradeToLevelUp(m_petData.Grade);
-		if (m_petData.Grade >= AppDef.WEAPON_MAX_GRADE) {
-			if (m_userPetData.level > 0) {
-				levelUpPrice += ((m_userPetData.level - 1) * 100);
+		int levelUpPrice = Func.WeaponGradeToLevelUp(m_weaponData.Grade);
+		if (m_weaponData.Grade >= AppDef.WEAPON_MAX_GRADE) {
+			if (m_userWeaponData.level > 0) {
+				levelUpPrice += ((m_userWeaponData.level - 1) * 100);
 			}
 		}
 		m_labelLevelUpPrice.text = levelUpPrice.ToString();
 
 		// 플레이어 추가 공격력
-		string text = TableMgr.Instance.m_tableText.GetText("stat_grade") + " " + Func.GradeToString(m_petData.Grade) + "\n";
-		text += TableMgr.Instance.m_tableText.GetText("stat_atk") + " " + Func.GetWeaponAtk(m_userPetData) + "\n";
-		text += TableMgr.Instance.m_tableText.GetText("stat_cri_rate") + " " + m_petData.CriRate + "%\n";
-		text += TableMgr.Instance.m_tableText.GetText("stat_pet_atk") + " +" + Func.GetWeaponPetAtk(m_userPetData);
+		string text = TableMgr.Instance.m_tableText.GetText("stat_grade") + " " + Func.GradeToString(m_weaponData.Grade) + "\n";
+		text += TableMgr.Instance.m_tableText.GetText("stat_atk") + " " + Func.GetWeaponAtk(m_userWeaponData) + "\n";
+		text += TableMgr.Instance.m_tableText.GetText("stat_cri_rate") + " " + m_weaponData.CriRate + "%\n";
+		text += TableMgr.Instance.m_tableText.GetText("stat_pet_atk") + " +" + Func.GetWeaponPetAtk(m_userWeaponData);
 		
 		m_labelStat.text = text;
 	}
@@ -135,13 +135,13 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 	public void OnButton_TeamIn()
 	{
 		Singleton<GuiMgr>.Instance.Button_Sound();
-		if (m_userPetData == null) {
+		if (m_userWeaponData == null) {
 			return;
 		}
 
-		m_userPetData.equip = 1;
+		m_userWeaponData.equip = 1;
 
-		SingletonUi<GuiWeapon>.Instance.SetData(m_userPetData);
+		SingletonUi<GuiWeapon>.Instance.SetData(m_userWeaponData);
 		SingletonUi<GuiWeapon>.Instance.Refresh();
 		Close();
 	}
@@ -149,11 +149,11 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 	public void OnButton_TeamOut()
 	{
 		Singleton<GuiMgr>.Instance.Button_Sound();
-		if (m_userPetData == null) {
+		if (m_userWeaponData == null) {
 			return;
 		}
 
-		m_userPetData.equip = 0;
+		m_userWeaponData.equip = 0;
 
 		SingletonUi<GuiWeapon>.Instance.SetData(null);
 		SingletonUi<GuiWeapon>.Instance.Refresh();
@@ -163,22 +163,22 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 	public void OnButton_LevelUp()
 	{
 		Singleton<GuiMgr>.Instance.Button_Sound();
-		if (m_userPetData == null) {
+		if (m_userWeaponData == null) {
 			return;
 		}
 
 		// 최대레벨 체크
-		if (m_userPetData.level >= m_petData.MaxLevel) {
+		if (m_userWeaponData.level >= m_weaponData.MaxLevel) {
 			string text = TableMgr.Instance.m_tableText.GetText("pet_levelup_max");
 			SingletonUi<GuiMsgBox>.Instance.Open(text, GuiMsgBox.EType.Ok, null, string.Empty, string.Empty);
 			return;
 		}
 
 		// 골드 체크
-		int levelUpPrice = Func.WeaponGradeToLevelUp(m_petData.Grade);
-		if (m_petData.Grade >= AppDef.WEAPON_MAX_GRADE) {
-			if (m_userPetData.level > 0) {
-				levelUpPrice += ((m_userPetData.level - 1) * 100);
+		int levelUpPrice = Func.WeaponGradeToLevelUp(m_weaponData.Grade);
+		if (m_weaponData.Grade >= AppDef.WEAPON_MAX_GRADE) {
+			if (m_userWeaponData.level > 0) {
+				levelUpPrice += ((m_userWeaponData.level - 1) * 100);
 			}
 		}
 		if (levelUpPrice > Singleton<UserDataMgr>.Instance.m_db.userInfo.blueStone) {
@@ -191,7 +191,7 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 		SingletonUi<GuiMenu>.Instance.RefreshUserData();
 
 		// 업그레이드 성공
-		m_userPetData.level++;
+		m_userWeaponData.level++;
 
 		// 새로고침
 		Refresh();
@@ -202,19 +202,19 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 	public void OnButton_Enchant()
 	{
 		Singleton<GuiMgr>.Instance.Button_Sound();
-		if (m_userPetData == null) {
+		if (m_userWeaponData == null) {
 			return;
 		}
 
 		SingletonUi<GuiWeaponEnchant>.Instance.Open();
 		SingletonUi<GuiWeaponEnchant>.Instance.Clear();
-		SingletonUi<GuiWeaponEnchant>.Instance.SetDataDest(m_userPetData);
+		SingletonUi<GuiWeaponEnchant>.Instance.SetDataDest(m_userWeaponData);
 	}
 
 	public void OnButton_Mix()
 	{
 		Singleton<GuiMgr>.Instance.Button_Sound();
-		if (m_userPetData == null) {
+		if (m_userWeaponData == null) {
 			return;
 		}
 	}
@@ -222,37 +222,37 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 	public void OnButton_Upgrade()
 	{
 		Singleton<GuiMgr>.Instance.Button_Sound();
-		if (m_userPetData == null) {
+		if (m_userWeaponData == null) {
 			return;
 		}
 
 		SingletonUi<GuiWeaponUpgrade>.Instance.Open();
 		SingletonUi<GuiWeaponUpgrade>.Instance.Clear();
-		SingletonUi<GuiWeaponUpgrade>.Instance.SetDataDest(m_userPetData);
+		SingletonUi<GuiWeaponUpgrade>.Instance.SetDataDest(m_userWeaponData);
 	}
 
 	public void OnButton_Sell()
 	{
 		Singleton<GuiMgr>.Instance.Button_Sound();
-		if (m_userPetData == null) {
+		if (m_userWeaponData == null) {
 			return;
 		}
 
 		string text;
-		if (m_userPetData.equip > 0) {
+		if (m_userWeaponData.equip > 0) {
 			text = TableMgr.Instance.m_tableText.GetText("weapon_equip_upgrade");
 			SingletonUi<GuiMsgBox>.Instance.Open(text, GuiMsgBox.EType.Ok, null, string.Empty, string.Empty);
 			return;
 		}
 
-		if (m_userPetData.locked) {
+		if (m_userWeaponData.locked) {
 			text = TableMgr.Instance.m_tableText.GetText("pet_info_sell_lock");
 			SingletonUi<GuiMsgBox>.Instance.Open(text, GuiMsgBox.EType.Ok, null, string.Empty, string.Empty);
 			return;
 		}
 
-		TableWeapon.Param __PetData = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find(m_userPetData.index);
-		int gold = Func.GradeToPrice(__PetData.Grade);
+		TableWeapon.Param weaponData = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find(m_userWeaponData.index);
+		int gold = Func.GradeToPrice(weaponData.Grade);
 
 		string temp = TableMgr.Instance.m_tableText.GetText("pet_info_sell");
 		text = string.Format(temp, Func.ConvertGold(gold.ToString()));
@@ -263,17 +263,17 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 	// 판매
 	private void funcSell()
 	{
-		if (m_userPetData == null) {
+		if (m_userWeaponData == null) {
 			return;
 		}
 
-		if (Singleton<UserDataMgr>.Instance.m_db.weaponDataList.Contains(m_userPetData)) {
-			Singleton<UserDataMgr>.Instance.m_db.weaponDataList.Remove(m_userPetData);
+		if (Singleton<UserDataMgr>.Instance.m_db.weaponDataList.Contains(m_userWeaponData)) {
+			Singleton<UserDataMgr>.Instance.m_db.weaponDataList.Remove(m_userWeaponData);
 			SingletonUi<GuiWeapon>.Instance.Refresh();
 			Close();
 
-			TableWeapon.Param __PetData = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find(m_userPetData.index);
-			int gold = Func.GradeToPrice(__PetData.Grade);
+			TableWeapon.Param weaponData = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find(m_userWeaponData.index);
+			int gold = Func.GradeToPrice(weaponData.Grade);
 			Singleton<UserDataMgr>.Instance.Gold += gold;
 
 			SingletonUi<GuiMenu>.Instance.RefreshUserData();
@@ -282,14 +282,14 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 	public void OnButton_Locked()
 	{
 		Singleton<GuiMgr>.Instance.Button_Sound();
-		if (m_userPetData == null) {
+		if (m_userWeaponData == null) {
 			return;
 		}
 
-		m_userPetData.locked = true;
+		m_userWeaponData.locked = true;
 
 		SingletonUi<GuiWeapon>.Instance.Refresh();
-		m_objLocked.SetActive(m_userPetData.locked);
+		m_objLocked.SetActive(m_userWeaponData.locked);
 		m_btnLocked.SetActive(false);
 		m_btnUnLocked.SetActive(true);
 	}
@@ -297,14 +297,14 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 	public void OnButton_UnLocked()
 	{
 		Singleton<GuiMgr>.Instance.Button_Sound();
-		if (m_userPetData == null) {
+		if (m_userWeaponData == null) {
 			return;
 		}
 
-		m_userPetData.locked = false;
+		m_userWeaponData.locked = false;
 
 		SingletonUi<GuiWeapon>.Instance.Refresh();
-		m_objLocked.SetActive(m_userPetData.locked);
+		m_objLocked.SetActive(m_userWeaponData.locked);
 		m_btnLocked.SetActive(true);
 		m_btnUnLocked.SetActive(false);
 	}
@@ -312,17 +312,17 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 	public void OnButton_SellGrade()
 	{
 		Singleton<GuiMgr>.Instance.Button_Sound();
-		if (m_userPetData == null) {
+		if (m_userWeaponData == null) {
 			return;
 		}
 
-		TableWeapon.Param __PetData = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find(m_userPetData.index);
+		TableWeapon.Param weaponData = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find(m_userWeaponData.index);
 
 		int gold = 0;
 		int count = 0;
 		for (int i = 0; i < Singleton<UserDataMgr>.Instance.m_db.weaponDataList.Count; i++) {
 			WeaponData data = Singleton<UserDataMgr>.Instance.m_db.weaponDataList[i];
-			TableWeapon.Param enchant = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find(data.index);
+			TableWeapon.Param tableData = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find(data.index);
 
 			if (data.equip > 0) {
 				continue;
@@ -332,16 +332,16 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 				continue;
 			}
 
-			if (enchant.Grade != __PetData.Grade) {
+			if (tableData.Grade != weaponData.Grade) {
 				continue;
 			}
 
-			gold += Func.GradeToPrice(__PetData.Grade);
+			gold += Func.GradeToPrice(weaponData.Grade);
 			count++;
 		}
 
 		string temp = TableMgr.Instance.m_tableText.GetText("pet_info_sell_grade_msgbox");
-		string text = string.Format(temp, Func.GradeToString(__PetData.Grade), count, Func.ConvertGold(gold.ToString()));
+		string text = string.Format(temp, Func.GradeToString(weaponData.Grade), count, Func.ConvertGold(gold.ToString()));
 
 		SingletonUi<GuiMsgBox>.Instance.Open(text, GuiMsgBox.EType.OkCancel, gameObject, "funcSellGrade", string.Empty);
 	}
@@ -349,11 +349,11 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 	// 일괄 판매
 	private void funcSellGrade()
 	{
-		if (m_userPetData == null) {
+		if (m_userWeaponData == null) {
 			return;
 		}
 
-		TableWeapon.Param __PetData = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find(m_userPetData.index);
+		TableWeapon.Param weaponData = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find(m_userWeaponData.index);
 
 		int gold = 0;
 		List<WeaponData> list = new List<WeaponData>();
@@ -361,7 +361,7 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 		list.Clear();
 		for (int i = 0; i < Singleton<UserDataMgr>.Instance.m_db.weaponDataList.Count; i++) {
 			WeaponData data = Singleton<UserDataMgr>.Instance.m_db.weaponDataList[i];
-			TableWeapon.Param enchant = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find(data.index);
+			TableWeapon.Param tableData = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find(data.index);
 
 			if (data.equip > 0) {
 				continue;
@@ -371,12 +371,12 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 				continue;
 			}
 
-			if (enchant.Grade != __PetData.Grade) {
+			if (tableData.Grade != weaponData.Grade) {
 				continue;
 			}
 
 			list.Add(data);
-			gold += Func.GradeToPrice(__PetData.Grade);
+			gold += Func.GradeToPrice(weaponData.Grade);
 		}
 
 		for (int i = 0; i < list.Count; i++) {

@@ -26,16 +26,16 @@ public class GuiWeaponSlotAdd : SingletonUi<GuiWeaponSlotAdd>
 			return;
 		}
 
-		int redstone = 100;	// 고정된 가격
+		int needLuby = 100;	// 고정된 가격
 
 		// 재화
-		if (redstone > Singleton<UserDataMgr>.Instance.m_db.userInfo.luby) {
+		if (needLuby > Singleton<UserDataMgr>.Instance.m_db.userInfo.luby) {
 			string text = TableMgr.Instance.m_tableText.GetText("shop_not_luby");
 			SingletonUi<GuiMsgBox>.Instance.Open(text, GuiMsgBox.EType.Ok, null, string.Empty, string.Empty);
 			return;
 		}
 
-		Singleton<UserDataMgr>.Instance.m_db.userInfo.luby -= redstone;
+		Singleton<UserDataMgr>.Instance.m_db.userInfo.luby -= needLuby;
 		SingletonUi<GuiMenu>.Instance.RefreshUserData();
 
 		Singleton<UserDataMgr>.Instance.m_db.weaponInvenSize += 5;

@@ -36,9 +36,9 @@ public class GuiWeaponUpgrade : SingletonUi<GuiWeaponUpgrade>
 		base.Close();
 	}
 
-	public void SetDataDest(WeaponData userPetData)
+	public void SetDataDest(WeaponData userWeaponData)
 	{
-		m_userWeaponData = userPetData;
+		m_userWeaponData = userWeaponData;
 		Refresh();
 	}
 
@@ -77,8 +77,8 @@ public class GuiWeaponUpgrade : SingletonUi<GuiWeaponUpgrade>
 		if (m_userWeaponData != null) {
 			SetData(m_userWeaponData);
 
-			TableWeapon.Param temp = TableMgr.Instance.m_tableWeapon.Find(m_userWeaponData.index);
-			int price = Func.WeaponGradeToUpgradePrice(temp.Grade);
+			TableWeapon.Param weaponData = TableMgr.Instance.m_tableWeapon.Find(m_userWeaponData.index);
+			int price = Func.WeaponGradeToUpgradePrice(weaponData.Grade);
 			m_labelPrice.text = price.ToString();
 
 			m_labelGrade.gameObject.SetActive(true);
@@ -99,15 +99,15 @@ public class GuiWeaponUpgrade : SingletonUi<GuiWeaponUpgrade>
 		Singleton<GuiMgr>.Instance.Button_Sound();
 
 		// 최대레벨 체크
-		TableWeapon.Param temp = TableMgr.Instance.m_tableWeapon.Find(m_userWeaponData.index);
-		if (temp.Grade >= AppDef.WEAPON_MAX_GRADE) {
+		TableWeapon.Param weaponData = TableMgr.Instance.m_tableWeapon.Find(m_userWeaponData.index);
+		if (weaponData.Grade >= AppDef.WEAPON_MAX_GRADE) {
 			string text = TableMgr.Instance.m_tableText.GetText("pet_grade_max");
 			SingletonUi<GuiMsgBox>.Instance.Open(text, GuiMsgBox.EType.Ok, null, string.Empty, string.Empty);
 			return;
 		}
 
 		// 완전체 해야지만 강화 가능
-		if (temp.MaxLevel > m_userWeaponData.level) {
+		if (weaponData.MaxLevel > m_userWeaponData.level) {
 			string text = TableMgr.Instance.m_tableText.GetText("pet_not_max_level");
 			SingletonUi<GuiMsgBox>.Instance.Open(text, GuiMsgBox.EType.Ok, null, string.Empty, string.Empty);
 			return;
@@ -119,7 +119,7 @@ public class GuiWeaponUpgrade : SingletonUi<GuiWeaponUpgrade>
 			return;
 		}
 
-		int price = Func.WeaponGradeToUpgradePrice(temp.Grade);
+		int price = Func.WeaponGradeToUpgradePrice(weaponData.Grade);
 
 		// bluestone 체크
 		if (price > Singleton<UserDataMgr>.Instance.m_db.userInfo.blueStone) {
@@ -137,7 +137,7 @@ public class GuiWeaponUpgrade : SingletonUi<GuiWeaponUpgrade>
 			m_userWeaponData = null;
 		}
 
-		Summon(temp.Grade + 1);
+		Summon(weaponData.Grade + 1);
 
 		SingletonUi<GuiWeapon>.Instance.Refresh();
 		Close();
