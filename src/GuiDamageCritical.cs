@@ -116,11 +116,11 @@ public class GuiDamageCritical : MonoBehaviour
             return;
         }
 
-        float x = m_posCurve.Evaluate(m_currentTime / m_lifeTime);
-        float s = m_scaleCurve.Evaluate(m_currentTime / m_lifeTime);
+        float posCurve = m_posCurve.Evaluate(m_currentTime / m_lifeTime);
+        float scaleCurve = m_scaleCurve.Evaluate(m_currentTime / m_lifeTime);
 
-        SetPos(x);
-        SetScale(s);
+        SetPos(posCurve);
+        SetScale(scaleCurve);
 
         float deltaTime = Singleton<TimeMgr>.Instance.GetDeltaTime("Game");
         m_currentTime += deltaTime;

@@ -342,7 +342,7 @@ public class GuiPetGacha : SingletonUi<GuiPetGacha>
 
         // Set only when a draw is exactly grade 6; a grade 7 draw does not set it. It decides
         // which kind of draw the eleventh pet gets.
-        bool bsss = false;
+        bool hasSSS = false;
 
         for (int i = 0; i < 10; i++)
         {
@@ -352,7 +352,7 @@ public class GuiPetGacha : SingletonUi<GuiPetGacha>
             {
                 if (result.Grade == 6)
                 {
-                    bsss = true;
+                    hasSSS = true;
                 }
                 PetData petData = new PetData();
                 if (petData != null)
@@ -373,7 +373,7 @@ public class GuiPetGacha : SingletonUi<GuiPetGacha>
         // When a grade 6 pet already appeared, the bonus is one more ordinary special draw.
         // Otherwise it is taken from the grade 6 list, so every ten-pull holds at least one grade
         // 6 pet when that list has entries.
-        if (bsss)
+        if (hasSSS)
         {
             TablePet.Param result = RandomSpecialSummon();
             PetData petData = new PetData();

@@ -114,8 +114,8 @@ public class GuiPetInfo : SingletonUi<GuiPetInfo>
 			m_pet = null;
 		}
 
-		Object eloadObj = AssetBundleMgr.Instance.Load(m_petData.Prefab, typeof(GameObject));
-		GameObject sourcePet = eloadObj as GameObject;
+		Object loadObj = AssetBundleMgr.Instance.Load(m_petData.Prefab, typeof(GameObject));
+		GameObject sourcePet = loadObj as GameObject;
 
 		GameObject instancePet = (GameObject) Object.Instantiate(sourcePet);
 		if( instancePet != null )

@@ -107,10 +107,10 @@ public class GuiPetInfoEnchant : SingletonUi<GuiPetInfoEnchant>
 				if( instanceData == null )
 					continue;
 				
-				GuiPetInfoEnchant_GridItem itemIndex = instanceData.GetComponent<GuiPetInfoEnchant_GridItem>();
-				if( itemIndex != null )
+				GuiPetInfoEnchant_GridItem gridItem = instanceData.GetComponent<GuiPetInfoEnchant_GridItem>();
+				if( gridItem != null )
 				{
-					itemIndex.Clear();
+					gridItem.Clear();
 				}
 				
 				m_grid.AddChild(instanceData.transform);
@@ -123,10 +123,10 @@ public class GuiPetInfoEnchant : SingletonUi<GuiPetInfoEnchant>
 		gridItemList = m_grid.GetChildList();
 		for(int i=0; i<gridItemList.Count; i++)
 		{
-			GuiPetInfoEnchant_GridItem itemIndex = gridItemList[i].GetComponent<GuiPetInfoEnchant_GridItem>();
-			if( itemIndex != null )
+			GuiPetInfoEnchant_GridItem gridItem = gridItemList[i].GetComponent<GuiPetInfoEnchant_GridItem>();
+			if( gridItem != null )
 			{
-				itemIndex.Clear();
+				gridItem.Clear();
 			}
 		}
 		

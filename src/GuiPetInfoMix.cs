@@ -101,10 +101,10 @@ public class GuiPetInfoMix : SingletonUi<GuiPetInfoMix>
 				if( instanceData == null )
 					continue;
 				
-				GuiPetInfoMix_GridItem itemIndex = instanceData.GetComponent<GuiPetInfoMix_GridItem>();
-				if( itemIndex != null )
+				GuiPetInfoMix_GridItem gridItem = instanceData.GetComponent<GuiPetInfoMix_GridItem>();
+				if( gridItem != null )
 				{
-					itemIndex.Clear();
+					gridItem.Clear();
 				}
 				
 				m_grid.AddChild(instanceData.transform);
@@ -117,10 +117,10 @@ public class GuiPetInfoMix : SingletonUi<GuiPetInfoMix>
 		gridItemList = m_grid.GetChildList();
 		for(int i=0; i<gridItemList.Count; i++)
 		{
-			GuiPetInfoMix_GridItem itemIndex = gridItemList[i].GetComponent<GuiPetInfoMix_GridItem>();
-			if( itemIndex != null )
+			GuiPetInfoMix_GridItem gridItem = gridItemList[i].GetComponent<GuiPetInfoMix_GridItem>();
+			if( gridItem != null )
 			{
-				itemIndex.Clear();
+				gridItem.Clear();
 			}
 		}
 		

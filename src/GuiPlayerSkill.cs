@@ -28,24 +28,24 @@ public class GuiPlayerSkill : SingletonMono<GuiPlayerSkill>
 		return false;
 	}
 
-	public void OnButton_Skill(GameObject skillNumber)
+	public void OnButton_Skill(GameObject obj)
 	{
 		Player player = SingletonMono<UnitManager>.Instance.Player;
 		if(player != null)
 		{
-			if(skillNumber.name.Equals("BtnSkill_1"))
+			if(obj.name.Equals("BtnSkill_1"))
 			{
 				player.UseSkill( 1 );
 			}
-			else if(skillNumber.name.Equals("BtnSkill_2"))
+			else if(obj.name.Equals("BtnSkill_2"))
 			{
 				player.UseSkill( 2 );
 			}
-			else if(skillNumber.name.Equals("BtnSkill_3"))
+			else if(obj.name.Equals("BtnSkill_3"))
 			{
 				player.UseSkill( 3 );
 			}
-			else if(skillNumber.name.Equals("BtnSkill_4"))
+			else if(obj.name.Equals("BtnSkill_4"))
 			{
 				player.UseSkill( 4 );
 			}

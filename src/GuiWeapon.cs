@@ -40,7 +40,7 @@ public class GuiWeapon : SingletonUi<GuiWeapon> {
 	/// Prefab path given to the player when no weapon is equipped; no preview model is spawned for
 	/// it.
 	/// </summary>
-	private string m_defualt = "Weapon/scythe";
+	private string m_default = "Weapon/scythe";
 	#endregion
 
 	#region Member Function
@@ -122,7 +122,7 @@ public class GuiWeapon : SingletonUi<GuiWeapon> {
 	private void SetEquip( TableWeapon.Param weaponData ) {
 		string prefab = string.Empty;
 		if( weaponData == null ) {
-			prefab = m_defualt;
+			prefab = m_default;
 		}else {
 			prefab = weaponData.Prefab;
 		}

@@ -883,7 +883,7 @@ public class Monster : Unit {
 			// A crit doubles it to 240. The random factor then gives a floor of 192 to 288, and
 			// crit power is added on top.
 			int power = 0;
-			int playerDef = 0;
+			int defenderDef = 0;
 			// 공격자 공격력 셋팅
 			if(player != null) {
 				power = Func.GetPlayerAtk(player.HeroData) + Func.GetItemAtk() + Func.GetWeaponAtk();
@@ -897,28 +897,28 @@ public class Monster : Unit {
 
 				// 플레이어 방어력
 				if(IsPet == true) {
-					playerDef = Func.GetPetDef(m_userPetData, m_petData);
+					defenderDef = Func.GetPetDef(m_userPetData, m_petData);
 				}
 			}
 			// 피격자 방어력
 			if(IsPet == false && m_monsterData != null) {
 				// A hostile monster's defence always comes from its table Def.
-				playerDef = m_monsterData.Def;
+				defenderDef = m_monsterData.Def;
 			}
 
 			// 스킬 공격력 + 방어력 계산
-			float playerPower = power * fsm.DamageRate;
-			if(playerDef > 0) {
-				playerPower -= playerDef;
+			float attackPower = power * fsm.DamageRate;
+			if(defenderDef > 0) {
+				attackPower -= defenderDef;
 			}
-			if(playerPower < 0.0f) {
-				playerPower = 0.0f;
+			if(attackPower < 0.0f) {
+				attackPower = 0.0f;
 			}
 			if(isCri == true) {
-				playerPower *= 2;
+				attackPower *= 2;
 			}
 
-			int damage = Mathf.FloorToInt(UnityEngine.Random.Range(playerPower * 0.8f, playerPower * 1.2f));
+			int damage = Mathf.FloorToInt(UnityEngine.Random.Range(attackPower * 0.8f, attackPower * 1.2f));
 
 			// 크리 데미지 추가
 			if(isCri == true) {

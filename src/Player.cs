@@ -183,29 +183,29 @@ public class Player : Unit {
 			m_collider.gameObject.layer = LayerMask.NameToLayer("ColliderPlayer");
 		}
 		m_colliderList.Clear();
-		Transform tr1 = transform.Find("Collider");
-		foreach(Transform child1 in tr1) {
-			m_colliderList.Add(child1.name, child1.gameObject);
+		Transform colliderTransform = transform.Find("Collider");
+		foreach(Transform child in colliderTransform) {
+			m_colliderList.Add(child.name, child.gameObject);
 			// Hit colliders start inactive; the attack states turn them on only inside their frame
 			// windows.
-			child1.gameObject.SetActive(false);
+			child.gameObject.SetActive(false);
 		}
 
 		//Effect
 		m_effectList.Clear();
-		Transform tr2 = transform.Find("Effect");
-		foreach(Transform child2 in tr2) {
-			child2.gameObject.SetActive(false);
+		Transform effectTransform = transform.Find("Effect");
+		foreach(Transform child in effectTransform) {
+			child.gameObject.SetActive(false);
 
-			m_effectList.Add(child2.name, child2.gameObject);
+			m_effectList.Add(child.name, child.gameObject);
 		}
 
 		//Shot
 		m_shotList.Clear();
-		Transform tr3 = transform.Find("Shot");
-		foreach(Transform child3 in tr3) {
+		Transform shotTransform = transform.Find("Shot");
+		foreach(Transform child in shotTransform) {
 			// Shot children stay active, because only their positions are read.
-			m_shotList.Add(child3.name, child3.gameObject);
+			m_shotList.Add(child.name, child.gameObject);
 		}
 
 		//Weapon
@@ -1019,7 +1019,7 @@ public class Player : Unit {
 
 		if (m != null) {
 			if (!m.IsPet) {
-				string name = m.name;
+				string ownerName = m.name;
 				string attackName = m.AttackName;
 				// A shot's attack name replaces the owner's current attack name.
 				if (shot != null) {
@@ -1040,11 +1040,11 @@ public class Player : Unit {
 				}
 
 				// Hits from a monster or state missing from the FSM table are ignored.
-				if (!(SingletonMono<TableMgr>.Instance.m_tableFsm.m_listMap.ContainsKey(name) &&
-				      SingletonMono<TableMgr>.Instance.m_tableFsm.m_listMap[name].ContainsKey(effectState.ToString()))) {
+				if (!(SingletonMono<TableMgr>.Instance.m_tableFsm.m_listMap.ContainsKey(ownerName) &&
+				      SingletonMono<TableMgr>.Instance.m_tableFsm.m_listMap[ownerName].ContainsKey(effectState.ToString()))) {
 					return;
 				}
-				Dictionary<string, List<TableFsm.Param>> fsmList = SingletonMono<TableMgr>.Instance.m_tableFsm.m_listMap[name][effectState.ToString()];
+				Dictionary<string, List<TableFsm.Param>> fsmList = SingletonMono<TableMgr>.Instance.m_tableFsm.m_listMap[ownerName][effectState.ToString()];
 
 				TableFsm.Param fsm = fsmList[attackName][0];
 
@@ -1146,9 +1146,9 @@ public class Player : Unit {
 		for (int i = 0; i < Singleton<UserDataMgr>.Instance.m_db.weaponDataList.Count; ++ i) {
 			WeaponData weaponData = Singleton<UserDataMgr>.Instance.m_db.weaponDataList[i];
 			if(weaponData.equip > 0) {
-				TableWeapon.Param m_weaponData = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find(weaponData.index);
-				if(m_weaponData != null) {
-					ChangeWeapon (m_weaponData.Prefab);
+				TableWeapon.Param tableData = SingletonMono<TableMgr>.Instance.m_tableWeapon.Find(weaponData.index);
+				if(tableData != null) {
+					ChangeWeapon (tableData.Prefab);
 				}
 				break;
 			}

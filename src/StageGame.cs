@@ -571,13 +571,13 @@ public class StageGame : StageBase
         // Only the monsters still owed on this floor spawn. MonsterSize 4 with killMonster 1 gives
         // 3, which take the first three points of one random group; the group's point count also
         // caps the number.
-        int monstersize = monsterSize - Singleton<UserDataMgr>.Instance.GetDungeonData().killMonster;
+        int remainSize = monsterSize - Singleton<UserDataMgr>.Instance.GetDungeonData().killMonster;
         int count = 0;
         List<Transform> tmList = m_spawnGroupList[spawnIndex];
         foreach (Transform tm in tmList)
         {
             //  몬스터 스폰
-            if (count >= monstersize)
+            if (count >= remainSize)
             {
                 break;
             }
@@ -621,14 +621,14 @@ public class StageGame : StageBase
 
         //  보스몬스터 스폰
         int spawnIndex = UnityEngine.Random.Range(0, m_spawnGroupList.Count);
-        int monstersize = 0;
+        int pointIndex = 0;
         List<Transform> tmList = m_spawnGroupList[spawnIndex];
         foreach (Transform tm in tmList)
         {
             // The first point of the chosen group gets a random boss and every other point a
             // normal monster, so a group of 4 gives one boss and three others. An empty list
             // leaves its points unfilled.
-            if (monstersize == 0)
+            if (pointIndex == 0)
             {
                 //  보스몬스턱 스폰
                 if (bossParamList.Count > 0)
@@ -650,7 +650,7 @@ public class StageGame : StageBase
             }
 
             // Incremented even when nothing spawned, so only the first point can ever hold a boss.
-            monstersize++;
+            pointIndex++;
         }
     }
 

@@ -444,11 +444,11 @@ public class Unit : MonoBehaviour
         m_moveSpeed       = 0f;
         m_aniHashList.Clear();
 
-        foreach (KeyValuePair<string, GameObject> fxItem in m_colliderList)
+        foreach (KeyValuePair<string, GameObject> colliderItem in m_colliderList)
         {
-            if (fxItem.Value.activeSelf == true)
+            if (colliderItem.Value.activeSelf == true)
             {
-                fxItem.Value.SetActive(false);
+                colliderItem.Value.SetActive(false);
             }
         }
 

@@ -101,9 +101,9 @@ public class UnitManager : SingletonMono<UnitManager>
             }
             else
             {
-                float m1Dist = Vector3.Distance(playerPos, monster.transform.position);
-                float m2Dist = Vector3.Distance(playerPos, item.transform.position);
-                if (m1Dist > m2Dist)
+                float nearestDist = Vector3.Distance(playerPos, monster.transform.position);
+                float itemDist = Vector3.Distance(playerPos, item.transform.position);
+                if (nearestDist > itemDist)
                 {
                     monster = item;
                 }

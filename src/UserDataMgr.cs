@@ -234,10 +234,10 @@ public class Database
     {
         for (int i = 0; i < missionDataList.Count; i++)
         {
-            MissionData serialMissionData = missionDataList[i];
-            if (serialMissionData.index == index)
+            MissionData missionData = missionDataList[i];
+            if (missionData.index == index)
             {
-                return serialMissionData;
+                return missionData;
             }
         }
 
@@ -454,9 +454,9 @@ public class UserDataMgr : Singleton<UserDataMgr>
             return 0;
         }
 
-        float exp = floor * (floor / 150f);
-        exp += 34;
-        return Mathf.FloorToInt(exp);
+        float reward = floor * (floor / 150f);
+        reward += 34;
+        return Mathf.FloorToInt(reward);
     }
 
     

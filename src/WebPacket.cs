@@ -106,18 +106,18 @@ public class WebPacket
     /// <param name="key"></param>
     public void Encode(string key)
     {
-        StringBuilder stringBuilder2 = new StringBuilder(m_data.Length);
+        StringBuilder stringBuilder = new StringBuilder(m_data.Length);
         {
-            char c, c2;
+            char c, keyChar;
             for (int i = 0; i < m_data.Length; i++)
             {
-                c2 = key[i % key.Length];
-                c = (char)(m_data[i] ^ c2);
-                stringBuilder2.Append(c);
+                keyChar = key[i % key.Length];
+                c = (char)(m_data[i] ^ keyChar);
+                stringBuilder.Append(c);
             }
         }
 
-        m_data = Func.MD5Sum(m_data) + Convert.ToBase64String(Encoding.UTF8.GetBytes(stringBuilder2.ToString()));
+        m_data = Func.MD5Sum(m_data) + Convert.ToBase64String(Encoding.UTF8.GetBytes(stringBuilder.ToString()));
     }
 
     /// <summary>
@@ -126,15 +126,15 @@ public class WebPacket
     /// <param name="key"></param>
     public void Decode(string key)
     {
-        byte[] array = Convert.FromBase64String(m_data);
+        byte[] bytes = Convert.FromBase64String(m_data);
 
         StringBuilder stringBuilder = new StringBuilder(256);
         {
-            char c, c2;
-            for (int i = 0; i < array.Length; i++)
+            char c, keyChar;
+            for (int i = 0; i < bytes.Length; i++)
             {
-                c2 = key[i % key.Length];
-                c = (char)(array[i] ^ c2);
+                keyChar = key[i % key.Length];
+                c = (char)(bytes[i] ^ keyChar);
 
                 stringBuilder.Append(c);
             }
