@@ -70,7 +70,7 @@ public class GuiItem : SingletonUi<GuiItem>
 
 				{
 					// Each row is cloned from the template for its type; a null clone is skipped.
-					GameObject itemObj = Instantiate(m_gridItem[(int)eType]) as GameObject;
+					GameObject itemObj = Instantiate(m_gridItem[(int)eType]);
 					if (itemObj == null)
 						continue;
 

@@ -81,7 +81,7 @@ public class GuiMgr : Singleton<GuiMgr>
 			return null;
 		}
 
-		goTeam = GameObject.Instantiate(goPrefabTeam) as GameObject;
+		goTeam = GameObject.Instantiate(goPrefabTeam);
 		if (goTeam == null)
 		{
 			return null;

@@ -43,7 +43,7 @@ public class GuiMission : SingletonUi<GuiMission>
 		{
 			foreach (TableMission.Param tableItem in tableList)
 			{
-				GameObject gridObject = (GameObject)GameObject.Instantiate(m_gridItem);
+				GameObject gridObject = GameObject.Instantiate(m_gridItem);
 				if (gridObject == null) { continue; }
 
 				GuiMission_GridMission gridMission = gridObject.GetComponent<GuiMission_GridMission>();

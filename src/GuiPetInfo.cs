@@ -117,7 +117,7 @@ public class GuiPetInfo : SingletonUi<GuiPetInfo>
 		Object loadObj = AssetBundleMgr.Instance.Load(m_petData.Prefab, typeof(GameObject));
 		GameObject sourcePet = loadObj as GameObject;
 
-		GameObject instancePet = (GameObject) Object.Instantiate(sourcePet);
+		GameObject instancePet = Object.Instantiate(sourcePet);
 		if( instancePet != null )
 		{
 			Monster pet = instancePet.GetComponent<Monster> ();

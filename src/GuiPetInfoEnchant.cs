@@ -103,7 +103,7 @@ public class GuiPetInfoEnchant : SingletonUi<GuiPetInfoEnchant>
 		{
 			for(int i=0; i<invenSize - gridItemList.Count; i++)
 			{
-				GameObject instanceData = (GameObject) Object.Instantiate(m_gridPet);
+				GameObject instanceData = Object.Instantiate(m_gridPet);
 				if( instanceData == null )
 					continue;
 				

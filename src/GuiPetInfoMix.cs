@@ -97,7 +97,7 @@ public class GuiPetInfoMix : SingletonUi<GuiPetInfoMix>
 		{
 			for(int i=0; i<invenSize - gridItemList.Count; i++)
 			{
-				GameObject instanceData = (GameObject) Object.Instantiate(m_gridPet);
+				GameObject instanceData = Object.Instantiate(m_gridPet);
 				if( instanceData == null )
 					continue;
 				

@@ -35,7 +35,7 @@ public class GuiPetList : SingletonUi<GuiPetList>
 
 		foreach(TablePet.Param petData in SingletonMono<TableMgr>.Instance.m_tablePet.m_list)
 		{
-			GameObject gridPetObj = GameObject.Instantiate(m_gridPet) as GameObject;
+			GameObject gridPetObj = GameObject.Instantiate(m_gridPet);
 			if(gridPetObj == null)
 			{
 				continue;

@@ -50,7 +50,7 @@ public class GuiPetListInfo : SingletonUi<GuiPetListInfo>
 
 
 		GameObject obj = SingletonMono<AssetBundleMgr>.Instance.Load(m_petData.Prefab, typeof(GameObject)) as GameObject;
-		GameObject newObject = GameObject.Instantiate( obj ) as GameObject;
+		GameObject newObject = GameObject.Instantiate( obj );
 		if(newObject != null)
 		{
 			Monster monster = newObject.GetComponent<Monster>();

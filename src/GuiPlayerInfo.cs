@@ -37,7 +37,7 @@ public class GuiPlayerInfo : SingletonUi<GuiPlayerInfo>
 		}
 
 		GameObject obj = SingletonMono<AssetBundleMgr>.Instance.Load(heroData.Prefab, typeof(GameObject)) as GameObject;
-		GameObject newObject = GameObject.Instantiate( obj ) as GameObject;
+		GameObject newObject = GameObject.Instantiate( obj );
 		if(newObject != null)
 		{
 			Player player = newObject.GetComponent<Player>();

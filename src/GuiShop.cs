@@ -78,7 +78,7 @@ public class GuiShop : SingletonUi<GuiShop>
 					}
 				}
 
-				GameObject obj = GameObject.Instantiate(m_gridItem) as GameObject;
+				GameObject obj = GameObject.Instantiate(m_gridItem);
 
 				if(obj == null)
 				{

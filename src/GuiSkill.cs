@@ -42,7 +42,7 @@ public class GuiSkill : SingletonUi<GuiSkill>
         {
             foreach (TableSkill.Param data in list)
             {
-                GameObject gridItem = (GameObject) GameObject.Instantiate(m_gridItem);
+                GameObject gridItem = GameObject.Instantiate(m_gridItem);
 
                 if (gridItem == null)
                     continue;

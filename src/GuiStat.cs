@@ -56,7 +56,7 @@ public class GuiStat : SingletonUi<GuiStat>
         {
             foreach (TableStat.Param data in list)
             {
-                GameObject gridItem = (GameObject) GameObject.Instantiate(m_gridItem);
+                GameObject gridItem = GameObject.Instantiate(m_gridItem);
 
                 if (gridItem == null)
                     continue;

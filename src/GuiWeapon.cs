@@ -74,7 +74,7 @@ public class GuiWeapon : SingletonUi<GuiWeapon> {
 		if( listTransform.Count != maxSlot ) {
 			// 만들어 주자
 			for( int i = 0; i < maxSlot - listTransform.Count; i++ ) {
-				GameObject obj = Instantiate( m_gridWeapon ) as GameObject;
+				GameObject obj = Instantiate( m_gridWeapon );
 				if( obj == null ) {
 					continue;
 				}
@@ -134,7 +134,7 @@ public class GuiWeapon : SingletonUi<GuiWeapon> {
 
 		if( weaponData != null ) {
 			GameObject load = SingletonMono<AssetBundleMgr>.Instance.Load( prefab, typeof( GameObject ) ) as GameObject;
-			GameObject obj = Instantiate( load ) as GameObject;
+			GameObject obj = Instantiate( load );
 			if( obj != null ) {
 				// Unity appends (Clone) to instantiated names; copying the loaded name keeps the
 				// preview named like its prefab.

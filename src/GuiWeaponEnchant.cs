@@ -78,7 +78,7 @@ public class GuiWeaponEnchant : SingletonUi<GuiWeaponEnchant> {
 		// slots are never removed.
 		if( listTransform.Count != weaponInvenSize ) {
 			for( int i = 0; i < weaponInvenSize - listTransform.Count; i++ ) {
-				GameObject obj = Instantiate( m_gridPet ) as GameObject;
+				GameObject obj = Instantiate( m_gridPet );
 				if( obj == null ) {
 					continue;
 				}

@@ -40,7 +40,7 @@ public class GuiWeaponGachaResult : SingletonUi<GuiWeaponGachaResult> {
 
 		// 로드
 		GameObject load = SingletonMono<AssetBundleMgr>.Instance.Load( m_weaponData.Prefab, typeof( GameObject ) ) as GameObject;
-		GameObject obj = Instantiate( load ) as GameObject;
+		GameObject obj = Instantiate( load );
 		if( obj != null ) {
 			// Copying the loaded name drops the (Clone) suffix Unity adds to instantiated objects.
 			obj.name = load.name;

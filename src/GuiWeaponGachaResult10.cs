@@ -36,7 +36,7 @@ public class GuiWeaponGachaResult10 : SingletonUi<GuiWeaponGachaResult10> {
 		if( listTransform.Count != resultWeaponList.Count ) {
 			// 만들어 주자
 			for( int i = 0; i < resultWeaponList.Count - listTransform.Count; i++ ) {
-				GameObject obj = Instantiate( m_gridPet ) as GameObject;
+				GameObject obj = Instantiate( m_gridPet );
 				if( obj == null ) {
 					continue;
 				}

@@ -94,7 +94,7 @@ public class GuiWeaponInfo : SingletonUi<GuiWeaponInfo>
 		}
 
 		GameObject prefab = SingletonMono<AssetBundleMgr>.Instance.Load(m_weaponData.Prefab, typeof(GameObject)) as GameObject;
-		GameObject obj = GameObject.Instantiate(prefab) as GameObject;
+		GameObject obj = GameObject.Instantiate(prefab);
 		if (obj != null) {
 			obj.name = prefab.name;
 			obj.SetActive(true);

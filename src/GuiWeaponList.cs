@@ -34,7 +34,7 @@ public class GuiWeaponList : SingletonUi<GuiWeaponList>
 		}
 
 		foreach (TableWeapon.Param data in TableMgr.Instance.m_tableWeapon.m_list) {
-			GameObject obj = GameObject.Instantiate(m_gridWeapon) as GameObject;
+			GameObject obj = GameObject.Instantiate(m_gridWeapon);
 			if (obj == null) {
 				continue;
 			}

@@ -48,7 +48,7 @@ public class GuiWeaponListInfo : SingletonUi<GuiWeaponListInfo>
 		m_labelStat.text = text;
 
 		GameObject prefab = SingletonMono<AssetBundleMgr>.Instance.Load(m_weaponData.Prefab, typeof(GameObject)) as GameObject;
-		GameObject obj = GameObject.Instantiate(prefab) as GameObject;
+		GameObject obj = GameObject.Instantiate(prefab);
 		if (obj != null) {
 			obj.name = prefab.name;
 			obj.SetActive(true);

@@ -55,7 +55,7 @@ public class GuiWeaponUpgrade : SingletonUi<GuiWeaponUpgrade>
 		}
 
 		GameObject prefab = SingletonMono<AssetBundleMgr>.Instance.Load(m_weaponData.Prefab, typeof(GameObject)) as GameObject;
-		GameObject obj = GameObject.Instantiate(prefab) as GameObject;
+		GameObject obj = GameObject.Instantiate(prefab);
 		if (obj != null) {
 			obj.name = prefab.name;
 			obj.SetActive(true);

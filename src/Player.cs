@@ -111,7 +111,7 @@ public class Player : Unit {
 		}
 
 		GameObject prefab = SingletonMono<AssetBundleMgr>.Instance.Load("Effect/Targeting", typeof(GameObject)) as GameObject;
-		GameObject go = Object.Instantiate(prefab) as GameObject;
+		GameObject go = Object.Instantiate(prefab);
 		if (go == null) {
 			return null;
 		}
@@ -1182,7 +1182,7 @@ public class Player : Unit {
 			return;
 		}
 
-		GameObject go = Instantiate(prefabObj) as GameObject;
+		GameObject go = Instantiate(prefabObj);
 		if (go == null) {
 			return;
 		}

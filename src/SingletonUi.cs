@@ -25,7 +25,7 @@ public class SingletonUi<T> : MonoBehaviour where T : MonoBehaviour
 					if (prefab == null)
 						return null;
 
-					GameObject go = Instantiate(prefab) as GameObject;
+					GameObject go = Instantiate(prefab);
 					go.name = typeof(T).Name;
 					if (camera != null)
 						go.transform.parent = camera.transform;
