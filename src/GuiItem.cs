@@ -36,9 +36,9 @@ public class GuiItem : SingletonUi<GuiItem>
 		SingletonMono<StageMgr>.Instance.ShowMenu(true);
 
 		// 아이템 클론이 생성된 이후에 비활성화
-		m_gridItem[(int)0].gameObject.SetActive(false);
+		m_gridItem[(int)TableEquipment.EType.Weapon].gameObject.SetActive(false);
 		// Clear activates each clone explicitly, so hiding the templates does not hide the rows.
-		m_gridItem[(int)1].gameObject.SetActive(false);
+		m_gridItem[(int)TableEquipment.EType.Armor].gameObject.SetActive(false);
 
 		Refresh();
 	}
