@@ -27,19 +27,17 @@ public class GuiMission_GridMission : MonoBehaviour
 	{
 		m_missionData = missionData;
 
-		int nMissionCount = 0;
 		m_labelName.text = SingletonMono<TableMgr>.Instance.m_tableText.GetText(m_missionData.Text);
 
 		m_labelLuby.text = m_missionData.RewardLuby.ToString();
 
 		// Progress shows zero first, then the saved count if the user data has this mission.
-		SetMissionCount(nMissionCount);
+		SetMissionCount(0);
 
 		MissionData userdata = Singleton<UserDataMgr>.Instance.m_db.FindMissionData(m_missionData.Index);
 		if (userdata != null)
 		{
 			SetMissionCount(userdata.count);
-			nMissionCount = userdata.count;
 		}
 	}
 

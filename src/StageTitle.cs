@@ -16,8 +16,7 @@ public class StageTitle : StageBase
     void Awake()
     {
         StageMgr.Instance.CurrentStage = this;
-        App app = App.Instance;
-        app.Init();
+        App.Instance.Init();
         // The source is only made silent or audible, never stopped.
         if (Singleton<UserDataMgr>.Instance.m_db.optionData.bgmOn)
         {
